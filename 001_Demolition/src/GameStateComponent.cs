@@ -265,6 +265,8 @@ namespace Demolition
         /// </summary>
         public bool MultipleEquipmentTypes;
 
+        public int PlayerMoney;
+
         public int Score;
 
         public EquipmentType SelectedEquipment

@@ -2,7 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using Particle3DSample;
+using TalneTix.Particle3DSample;
 
 namespace Demolition
 {

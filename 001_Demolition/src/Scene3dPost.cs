@@ -16,7 +16,7 @@ namespace Demolition {
         public override void Draw(GameTime gameTime) {
             // Perform HDR
             if (m_Graphics.GraphicsProfile == GraphicsProfile.HiDef && !DebugSettings.DisableHdr) {
-                m_RenderManager.HdrPostProcess.Process(RenderTargets.Scene3d, null, (float)gameTime.ElapsedGameTime.TotalSeconds);
+                m_RenderManager.HdrPostProcess.ApplyPost(RenderTargets.Scene3d, null, (float)gameTime.ElapsedGameTime.TotalSeconds);
             } else {
                 m_RenderManager.CopyRenderTarget(RenderTargets.Scene3d, null, true);
             }

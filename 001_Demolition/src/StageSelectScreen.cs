@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
@@ -26,9 +25,9 @@ namespace Demolition
         public StageSelectScreen(ScreenManager screenManager) :
             base("StageSelectScreen")
         {
-            // Registers itself under the screen manager's new-screens root before any Nearest
+            // Registers itself under the screen manager's screens root before any Nearest
             // lookups, so those lookups can resolve through that parent chain.
-            screenManager.NewScreensRoot.Add(this);
+            screenManager.Screens.Add(this);
 
             m_Screen = new GameScreenComponent();
             m_Screen.TransitionOnTime = 0.25f;
@@ -86,9 +85,9 @@ namespace Demolition
 
         void HandleInput(InputContext inputContext)
         {
-            // Input is ignored until the screen has focus and has fully transitioned on (position
+            // Input is ignored until the screen is on top and has fully transitioned on (position
             // 1.0), so presses during the 0.25 s fade do nothing.
-            if (!m_Screen.HasFocus || m_Screen.TransitionPosition < 1.0f)
+            if (!m_Screen.IsOnTop || m_Screen.TransitionPosition < 1.0f)
                 return;
 
             if (inputContext.IsSinglePress(Buttons.DPadDown) ||
@@ -130,16 +129,16 @@ namespace Demolition
             {
                 var descriptionPopup = new StageDescriptionPopup(Game.ScreenManager);
                 descriptionPopup.SetLevel(m_LevelManager.Levels[m_SelectedLevelIndex]);
-                Game.ScreenManager.TransitionToPopup(descriptionPopup);
+                Game.ScreenManager.TransitionPopupOn(descriptionPopup);
             }
 
             if (inputContext.IsSinglePress(Buttons.B) ||
                 inputContext.IsSinglePress(Buttons.Back) ||
                 inputContext.IsSinglePress(Keys.Escape))
             {
-                // Unloads every screen rather than popping, so returning to the main menu leaves
-                // nothing of this screen behind.
-                Game.ScreenManager.UnloadAllAndTransitionTo(new MainMenuScreen(Game.ScreenManager));
+                // This screen is removed once it has transitioned off, so returning to the title
+                // leaves nothing of it behind.
+                Game.ScreenManager.TransitionTo(new TitleScreen(Game.ScreenManager));
             }
         }
 
@@ -176,10 +175,10 @@ namespace Demolition
                 m_MenuText.Component.TextBuilder.Append(m_LevelManager.Levels[l].Title);
 
                 // int.MinValue marks a level with no recorded profit, so no "Top Profit" is shown;
-                // for a score of 12345 the row reads "Top Profit: $12,345". LevelProfits must have
-                // at least Levels.Count entries.
-                if (m_GameState.LevelProfits[l] != int.MinValue)
-                    m_MenuText.Component.TextBuilder.Append("          Top Profit: $" + m_GameState.LevelProfits[l].ToString("n0"));
+                // for a score of 12345 the row reads "Top Profit: $12,345". HighScores has one
+                // entry per level.
+                if (m_LevelManager.HighScores[l] != int.MinValue)
+                    m_MenuText.Component.TextBuilder.Append("          Top Profit: $" + m_LevelManager.HighScores[l].ToString("n0"));
 
                 m_MenuText.Component.TextBuilder.Append("\n");
             }

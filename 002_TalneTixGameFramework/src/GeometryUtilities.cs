@@ -1,0 +1,7 @@
+namespace TalneTix.GameFramework
+{
+    public static class GeometryUtilities
+    {
+        public const float EPSILON = 0.0001f;
+    }
+}

@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using TalneTix.Particle3DSample;
+
+namespace TalneTix.GameFramework
+{
+    /// <summary>
+    /// The named particle effects of the game.
+    /// </summary>
+    public class ParticleBankComponent : FrameworkComponent
+    {
+        public ParticleEffect this[string effectName]
+        {
+            get { return m_Effects[effectName]; }
+        }
+
+        /// <summary>
+        /// Names an effect that emits particleCount particles of the system each time.
+        /// </summary>
+        public void Add(string effectName, ParticleSystem system, int particleCount)
+        {
+            m_Effects[effectName] = new ParticleEffect(system, particleCount);
+        }
+
+        private Dictionary<string, ParticleEffect> m_Effects = new Dictionary<string, ParticleEffect>();
+    }
+
+    /// <summary>
+    /// One named effect of the particle bank.
+    /// </summary>
+    public class ParticleEffect
+    {
+        public ParticleEffect(ParticleSystem system, int particleCount)
+        {
+            m_System = system;
+            m_ParticleCount = particleCount;
+        }
+
+        public void Do(Vector3 position)
+        {
+            for (int i = 0; i < m_ParticleCount; i++)
+            {
+                m_System.AddParticle(position, Vector3.Zero);
+            }
+        }
+
+        private int m_ParticleCount;
+        private ParticleSystem m_System;
+    }
+}
