@@ -1,4 +1,3 @@
-using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using PlaceholderContent;
@@ -15,11 +14,8 @@ namespace Demolition.Tests
         [Fact]
         public void EveryListedAssetLoads()
         {
-            using (var game = new Game())
+            GameHost.Instance.Run(game =>
             {
-                new GraphicsDeviceManager(game);
-                game.RunOneFrame();
-                game.Content.RootDirectory = "";
                 foreach (Asset asset in Assets.List)
                 {
                     object loaded;
@@ -34,7 +30,7 @@ namespace Demolition.Tests
                     }
                     Assert.NotNull(loaded);
                 }
-            }
+            });
         }
     }
 }
