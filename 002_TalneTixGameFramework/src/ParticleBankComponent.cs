@@ -15,10 +15,14 @@ namespace TalneTix.GameFramework
         }
 
         /// <summary>
-        /// Names an effect that emits particleCount particles of the system each time.
+        /// Names an effect that emits particleCount particles of the system each time. The system
+        /// hangs under the bank's owner in a ParticleSystemWrapper, where the renderer finds its
+        /// ParticleRenderingComponent; the bank must be attached first.
         /// </summary>
         public void Add(string effectName, ParticleSystem system, int particleCount)
         {
+            ParticleSystemWrapper<ParticleSystem> wrapper = new ParticleSystemWrapper<ParticleSystem>(effectName, Owner, system);
+            wrapper.AddComponent(new ParticleRenderingComponent(system));
             m_Effects[effectName] = new ParticleEffect(system, particleCount);
         }
 
