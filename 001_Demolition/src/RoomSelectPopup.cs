@@ -223,7 +223,7 @@ namespace Demolition
 
 				// Show A if score is A
 				int levelScore = m_LevelManager.HighScores[thisLevel.Index];
-				if ( thisLevel.GetScoreGrade( levelScore ) == GameLevelGrade.A )
+				if ( thisLevel.GetScoreGrade( levelScore ) == ScoreGrade.A )
 				{
 					item.ShowGradeA = true;
 				}
