@@ -1,0 +1,334 @@
+// Replacement for BEPUphysics v1 over Jitter2 2.13.0: only the types and members the game calls.
+using System;
+using BEPUphysics.Collidables.MobileCollidables;
+using BEPUphysics.CollisionRuleManagement;
+using BEPUphysics.Materials;
+using BEPUphysics.PositionUpdating;
+using Jitter2.Collision.Shapes;
+using Jitter2.Dynamics;
+using Microsoft.Xna.Framework;
+
+namespace BEPUphysics.Entities
+{
+    /// <summary>
+    /// A rigid body. Made with a mass it is dynamic; made without one it is kinematic: it moves
+    /// only where it is put and is pushed by neither collisions nor impulses. While the entity is in
+    /// a space a Jitter2 body carries its state; outside one the entity keeps its own.
+    /// </summary>
+    public abstract class Entity : ISpaceObject, ICollisionRulesOwner
+    {
+        internal Entity(Vector3 position, float mass)
+        {
+            m_Position = position;
+            m_Orientation = Quaternion.Identity;
+            m_Mass = mass;
+            m_LinearDamping = 0.03f;
+            m_AngularDamping = 0.15f;
+            m_IsAffectedByGravity = true;
+            m_Material = new Material();
+            CollisionInformation = new EntityCollidable(this);
+        }
+
+        /// <summary>
+        /// Raised after each step in which the entity's body was awake.
+        /// </summary>
+        public event Action<Entity> PositionUpdated;
+
+        public EntityCollidable CollisionInformation { get; private set; }
+        public object Tag { get; set; }
+
+        CollisionRules ICollisionRulesOwner.CollisionRules
+        {
+            get { return CollisionInformation.CollisionRules; }
+        }
+
+        public Vector3 Position
+        {
+            get { return m_Body != null ? m_Body.Position.ToXna() : m_Position; }
+            set
+            {
+                m_Position = value;
+                if (m_Body != null)
+                {
+                    m_Body.Position = value.ToJitter();
+                }
+            }
+        }
+
+        public Quaternion Orientation
+        {
+            get { return m_Body != null ? m_Body.Orientation.ToXna() : m_Orientation; }
+            set
+            {
+                m_Orientation = Quaternion.Normalize(value);
+                if (m_Body != null)
+                {
+                    m_Body.Orientation = m_Orientation.ToJitter();
+                }
+            }
+        }
+
+        public Matrix OrientationMatrix
+        {
+            get { return Matrix.CreateFromQuaternion(Orientation); }
+        }
+
+        /// <summary>
+        /// Rotation and translation; a matrix that is set must not scale.
+        /// </summary>
+        public Matrix WorldTransform
+        {
+            get
+            {
+                Matrix transform = Matrix.CreateFromQuaternion(Orientation);
+                transform.Translation = Position;
+                return transform;
+            }
+            set
+            {
+                Orientation = Quaternion.CreateFromRotationMatrix(value);
+                Position = value.Translation;
+            }
+        }
+
+        /// <summary>
+        /// Zero while the entity is outside a space.
+        /// </summary>
+        public Vector3 LinearVelocity
+        {
+            get { return m_Body != null ? m_Body.Velocity.ToXna() : Vector3.Zero; }
+        }
+
+        public Vector3 AngularVelocity
+        {
+            get { return m_Body != null ? m_Body.AngularVelocity.ToXna() : Vector3.Zero; }
+        }
+
+        /// <summary>
+        /// The fraction of linear velocity lost per second, from 0 to 1.
+        /// </summary>
+        public float LinearDamping
+        {
+            get { return m_LinearDamping; }
+            set
+            {
+                m_LinearDamping = value;
+                ApplyDamping();
+            }
+        }
+
+        /// <summary>
+        /// The fraction of angular velocity lost per second, from 0 to 1.
+        /// </summary>
+        public float AngularDamping
+        {
+            get { return m_AngularDamping; }
+            set
+            {
+                m_AngularDamping = value;
+                ApplyDamping();
+            }
+        }
+
+        public bool IsAffectedByGravity
+        {
+            get { return m_IsAffectedByGravity; }
+            set
+            {
+                m_IsAffectedByGravity = value;
+                if (m_Body != null)
+                {
+                    m_Body.AffectedByGravity = value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// An always active entity never goes to sleep, and neither does its island.
+        /// </summary>
+        public bool IsAlwaysActive
+        {
+            get { return m_IsAlwaysActive; }
+            set
+            {
+                m_IsAlwaysActive = value;
+                if (m_Body != null)
+                {
+                    m_Body.DeactivationTime = value ? TimeSpan.MaxValue : TimeSpan.FromSeconds(1);
+                    m_Body.SetActivationState(true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// False while asleep or outside a space. Setting it wakes or sleeps the body from the
+        /// next step on.
+        /// </summary>
+        public bool IsActive
+        {
+            get { return m_Body != null && m_Body.IsActive; }
+            set
+            {
+                if (m_Body != null)
+                {
+                    m_Body.SetActivationState(value);
+                }
+            }
+        }
+
+        public bool IsDynamic
+        {
+            get { return m_Mass > 0; }
+        }
+
+        /// <summary>
+        /// Continuous turns on Jitter2's continuous collision detection for the body.
+        /// </summary>
+        public PositionUpdateMode PositionUpdateMode
+        {
+            get { return m_PositionUpdateMode; }
+            set
+            {
+                m_PositionUpdateMode = value;
+                if (m_Body != null)
+                {
+                    m_Body.EnableCcd = value == PositionUpdateMode.Continuous;
+                }
+            }
+        }
+
+        public Material Material
+        {
+            get { return m_Material; }
+            set
+            {
+                m_Material = value;
+                if (m_Body != null)
+                {
+                    m_Body.Friction = value.Friction;
+                    m_Body.Restitution = value.Restitution;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Applies an impulse at a world position; it changes the velocity of a dynamic entity in
+        /// a space and does nothing otherwise.
+        /// </summary>
+        public void ApplyImpulse(Vector3 location, Vector3 impulse)
+        {
+            if (m_Body != null)
+            {
+                m_Body.ApplyImpulse(impulse.ToJitter(), location.ToJitter(), true);
+            }
+        }
+
+        internal RigidBody Body
+        {
+            get { return m_Body; }
+        }
+
+        /// <summary>
+        /// The entity's shape in its local frame; a new one is made each time the entity enters a
+        /// space, since a Jitter2 shape belongs to one body.
+        /// </summary>
+        internal RigidBodyShape Shape
+        {
+            get { return m_Shape ?? (m_Shape = CreateShape()); }
+        }
+
+        internal abstract RigidBodyShape CreateShape();
+
+        /// <summary>
+        /// Called after the shape's size changed; a dynamic body's inertia follows it.
+        /// </summary>
+        internal void OnShapeChanged()
+        {
+            if (m_Body != null && IsDynamic)
+            {
+                m_Body.SetMassInertia(m_Mass);
+            }
+        }
+
+        internal void RaisePositionUpdated()
+        {
+            PositionUpdated?.Invoke(this);
+        }
+
+        void ISpaceObject.OnAdded(Space space)
+        {
+            m_Shape = CreateShape();
+            m_Body = space.World.CreateRigidBody();
+            m_Body.Tag = CollisionInformation;
+            m_Body.AddShape(m_Shape);
+            if (IsDynamic)
+            {
+                m_Body.SetMassInertia(m_Mass);
+            }
+            else
+            {
+                m_Body.MotionType = MotionType.Kinematic;
+            }
+            Position = m_Position;
+            Orientation = m_Orientation;
+            IsAffectedByGravity = m_IsAffectedByGravity;
+            PositionUpdateMode = m_PositionUpdateMode;
+            Material = m_Material;
+            ApplyDamping();
+            if (m_IsAlwaysActive)
+            {
+                IsAlwaysActive = true;
+            }
+            space.AddEntity(this);
+        }
+
+        void ISpaceObject.OnRemoved(Space space)
+        {
+            m_Position = Position;
+            m_Orientation = Orientation;
+            space.RemoveEntity(this);
+            space.World.Remove(m_Body);
+            m_Body = null;
+        }
+
+        /// <summary>
+        /// Jitter2 damps per step: the per-second fraction d becomes 1 - (1 - d)^(step length).
+        /// </summary>
+        private void ApplyDamping()
+        {
+            if (m_Body != null)
+            {
+                m_Body.Damping = (PerStep(m_LinearDamping), PerStep(m_AngularDamping));
+            }
+        }
+
+        private static float PerStep(float damping)
+        {
+            return 1f - (float)Math.Pow(1f - MathHelper.Clamp(damping, 0, 1), Space.TIME_STEP);
+        }
+
+        private readonly float m_Mass;
+        private RigidBody m_Body;
+        private RigidBodyShape m_Shape;
+        private Vector3 m_Position;
+        private Quaternion m_Orientation;
+        private float m_LinearDamping;
+        private float m_AngularDamping;
+        private bool m_IsAffectedByGravity;
+        private bool m_IsAlwaysActive;
+        private PositionUpdateMode m_PositionUpdateMode;
+        private Material m_Material;
+    }
+}
+
+namespace BEPUphysics.PositionUpdating
+{
+    public enum PositionUpdateMode
+    {
+        Discrete,
+        /// <summary>
+        /// Sweeps fast bodies so that they do not pass through thin ones between steps.
+        /// </summary>
+        Continuous
+    }
+}
