@@ -256,9 +256,10 @@ namespace TalneTix.GameFramework
 
             protected override void InsertItem(int index, GameObject item)
             {
+                // Re-adding a child moves it to the end, so the index is taken after it left.
                 item.Remove();
                 item.m_Parent = m_Owner;
-                base.InsertItem(index, item);
+                base.InsertItem(Math.Min(index, Count), item);
             }
 
             protected override void RemoveItem(int index)
