@@ -223,6 +223,19 @@ namespace BEPUphysics.Entities
             }
         }
 
+        /// <summary>
+        /// Makes the entity dynamic with the given mass, e.g. a kinematic one that is let go.
+        /// </summary>
+        public void BecomeDynamic(float mass)
+        {
+            m_Mass = mass;
+            if (m_Body != null)
+            {
+                m_Body.MotionType = MotionType.Dynamic;
+                m_Body.SetMassInertia(mass);
+            }
+        }
+
         internal RigidBody Body
         {
             get { return m_Body; }
@@ -307,7 +320,7 @@ namespace BEPUphysics.Entities
             return 1f - (float)Math.Pow(1f - MathHelper.Clamp(damping, 0, 1), Space.TIME_STEP);
         }
 
-        private readonly float m_Mass;
+        private float m_Mass;
         private RigidBody m_Body;
         private RigidBodyShape m_Shape;
         private Vector3 m_Position;
