@@ -33,6 +33,7 @@ namespace Demolition.BuildingParts
 
             // Crates can be destroyed.
             IsDestructible = true;
+            AddComponent(new CrateComponent());
 
             // Dimensions are: width = 60cm, height = 60cm, length = 46cm; mass = .2
             float width = .6f;
