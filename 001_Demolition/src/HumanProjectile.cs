@@ -1,3 +1,4 @@
+using System.Linq;
 using Demolition.BuildingParts.Player.HumanHead;
 using Microsoft.Xna.Framework;
 using TalneTix.GameFramework;
@@ -5,24 +6,43 @@ using TalneTix.GameFramework;
 namespace Demolition
 {
     /// <summary>
-    /// The human that the launcher fires.
+    /// The human that the launcher fires: its ragdoll's parts hang under it, and so does an
+    /// ExplosivePack if it carries one, kept on the torso's back.
     /// </summary>
     public class HumanProjectile : GameObject
     {
+        /// <summary>
+        /// The placeholder pack is a unit box: it is shrunk and set on the torso's back.
+        /// </summary>
+        private static readonly Matrix PACK_ON_BODY = Matrix.CreateScale(0.3f, 0.35f, 0.15f) * Matrix.CreateTranslation(0, 0, 0.2f);
+
         public HumanProjectile(GameObject parent)
             : base("HumanProjectile", parent)
         {
-            Ragdoll = new Ragdoll();
+            Ragdoll = new Ragdoll(this);
+            AddComponent(new UpdateableComponent(OnUpdate));
         }
 
         public Ragdoll Ragdoll { get; private set; }
 
         public void ApplyLaunchImpulse(Vector3 impulse)
         {
+            Ragdoll.Launch(impulse);
         }
 
         public void SetPositionOnLauncher(Matrix transform)
         {
+            Ragdoll.SetTransform(transform);
+        }
+
+        private void OnUpdate(GameTime gameTime)
+        {
+            // The pack reads its own transform for the blast point.
+            ExplosivePack pack = Children.OfType<ExplosivePack>().FirstOrDefault();
+            if (pack != null)
+            {
+                pack.Find<PreTransformComponent>().World = PACK_ON_BODY * Ragdoll.Body.WorldTransform;
+            }
         }
     }
 }
