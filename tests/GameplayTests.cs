@@ -1,0 +1,166 @@
+using System;
+using System.Linq;
+using BEPUphysics.Entities;
+using BEPUphysics.Entities.Prefabs;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using TalneTix.GameFramework;
+using Xunit;
+
+namespace Demolition.Tests
+{
+    /// <summary>
+    /// The parts, the explosion, the game state and the gameplay screen, through the real game.
+    /// Parts are tried in a bare room without gravity; rooms are played from level 0, the first
+    /// floor's Archives (two wine crates under a plank).
+    /// </summary>
+    public class GameplayTests
+    {
+        [Theory]
+        [InlineData("WineCrate", 50)]
+        [InlineData("SmallPlankA", 10)]
+        public void PartHitHardBreaksScoresAndRemovesItself(string name, int points)
+        {
+            GameObject room = null;
+            BuildingPart part = GameHost.Instance.Run(game =>
+            {
+                game.Root.Find<GameStateComponent>().Score = 0;
+                room = NewRoom(game);
+                Box hammer = new Box(new Vector3(0, 0, 2), 0.3f, 0.3f, 0.3f, 1);
+                room.Find<PhysicsSpaceComponent>().Space.Add(hammer);
+                hammer.ApplyImpulse(hammer.Position, new Vector3(0, 0, -10));
+                return NewPart(room, name, Vector3.Zero);
+            });
+
+            GameHost.Instance.Frames(30);
+
+            GameHost.Instance.Run(game =>
+            {
+                Assert.Equal(points, game.Root.Find<GameStateComponent>().Score);
+                Assert.Null(part.Parent);
+                room.Remove();
+            });
+        }
+
+        [Fact]
+        public void ExplosionPushesDynamicPartsAwayAndLeavesKinematicOnes()
+        {
+            GameObject room = null;
+            ExplosionHandlerComponent explosions = null;
+            Entity[] parts = GameHost.Instance.Run(game =>
+            {
+                room = NewRoom(game);
+                explosions = new ExplosionHandlerComponent(room);
+                return new[] { "MetalPlankA", "Cage1x1" }.Select((name, i) =>
+                    NewPart(room, name, new Vector3(i == 0 ? 1 : -1, 0, 0)).Find<EntityComponent>().Entity).ToArray();
+            });
+            GameHost.Instance.Frames(1);
+
+            GameHost.Instance.Run(game =>
+            {
+                explosions.Explode(3, 2, Vector3.Zero);
+                Assert.True(parts[0].LinearVelocity.X > 0);
+                Assert.Equal(Vector3.Zero, parts[1].LinearVelocity);
+                room.Remove();
+            });
+        }
+
+        [Fact]
+        public void StateCountsTheCratesAndIsStableAfterAStillSecond()
+        {
+            Start(false);
+            GameHost.Instance.Frames(1);
+            GameStateComponent state = GameHost.Instance.Run(game => game.Root.Find<GameStateComponent>());
+            Assert.Equal(2, state.CratesRemaining);
+            Assert.Equal(3, state.DestructiblesRemaining);
+            Assert.False(state.LevelIsStable);
+
+            GameHost.Instance.Frames(60);
+            Assert.True(state.LevelIsStable);
+        }
+
+        [Fact]
+        public void LaunchSendsTheHumanAlongTheAimAndEmptiesTheLauncher()
+        {
+            GameObject screen = Start();
+            HumanLauncher launcher = screen.Children.OfType<HumanLauncher>().Single();
+            HumanProjectile human = screen.Children.OfType<HumanProjectile>().Single();
+            GameHost.Instance.Frames(20, Keys.D);
+            Vector3 aim = GameHost.Instance.Run(game => launcher.Find<CameraComponent>().ViewInverse.Forward);
+
+            GameHost.Instance.Frames(1, Keys.Space);
+            GameHost.Instance.Frames(5);
+
+            GameHost.Instance.Run(game =>
+            {
+                Vector3 velocity = human.Ragdoll.Body.LinearVelocity;
+                Assert.False(launcher.IsLoaded);
+                Assert.Equal(2, game.Root.Find<GameStateComponent>().Lives.Count);
+                Assert.InRange(Vector3.Dot(Vector3.Normalize(velocity * new Vector3(1, 0, 1)), aim), 0.99f, 1.01f);
+                Assert.InRange(velocity.Length(), 9, 12);
+            });
+        }
+
+        [Fact]
+        public void ClearedRoomEndsInThePopupWithTheSpareLivesBonus()
+        {
+            Start();
+            GameHost.Instance.Frames(1, Keys.Space);
+            GameHost.Instance.Frames(600);
+
+            GameHost.Instance.Run(game =>
+            {
+                GameStateComponent state = game.Root.Find<GameStateComponent>();
+                GameObject popup = game.ScreenManager.Popups.Children.Single();
+                Assert.IsType<StageCompletePopup>(popup);
+                Assert.Equal("Room Complete", popup.Children.First(child => child.Name == "TitleText").Find<TextComponent>().TextBuilder.ToString());
+                Assert.Equal(0, state.CratesRemaining);
+                Assert.Empty(state.Lives);
+                Assert.True(state.Score >= 2 * 50 + 2 * 200);
+            });
+        }
+
+        /// <summary>
+        /// A physics space without gravity and the materials, under the game's root.
+        /// </summary>
+        private static GameObject NewRoom(TestGame game)
+        {
+            GameObject room = new GameObject("TestRoom", game.Root);
+            room.AddComponent(new PhysicsSpaceComponent());
+            room.AddComponent(new MaterialSetComponent(room, "Content/Materials/Materials.xml"));
+            return room;
+        }
+
+        private static BuildingPart NewPart(GameObject room, string name, Vector3 position)
+        {
+            PartSettings settings = new PartSettings(name);
+            settings.Position = position;
+            return (BuildingPart)Activator.CreateInstance(typeof(BuildingPart).Assembly.GetType("Demolition.BuildingParts." + name), settings, room, room);
+        }
+
+        /// <summary>
+        /// Takes every screen and popup out and plays level 0, by default until its screen is
+        /// fully on and takes input.
+        /// </summary>
+        private static GameObject Start(bool fullyOn = true)
+        {
+            GameObject screen = GameHost.Instance.Run(game =>
+            {
+                foreach (GameObject other in game.ScreenManager.Screens.Children.Concat(game.ScreenManager.Popups.Children).ToList())
+                {
+                    other.Remove();
+                }
+                game.PrimaryPlayer = PlayerIndex.One;
+                game.Root.Find<LevelManagerComponent>().SetCurrentLevel(0);
+                GameObject created = new GameplayScreen(game.ScreenManager);
+                game.ScreenManager.TransitionTo(created);
+                return created;
+            });
+            for (int i = 0; i < 300 && fullyOn && GameHost.Instance.Run(game => screen.Find<GameScreenComponent>().TransitionPosition) < 1; i++)
+            {
+                GameHost.Instance.Frames(1);
+            }
+            return screen;
+        }
+    }
+}
