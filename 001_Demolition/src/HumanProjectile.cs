@@ -7,14 +7,14 @@ namespace Demolition
 {
     /// <summary>
     /// The human that the launcher fires: its ragdoll's parts hang under it, and so does an
-    /// ExplosivePack if it carries one, kept on the torso's back.
+    /// ExplosivePack if it carries one, kept on the torso's front, which faces the player.
     /// </summary>
     public class HumanProjectile : GameObject
     {
         /// <summary>
-        /// The placeholder pack is a unit box: it is shrunk and set on the torso's back.
+        /// The placeholder pack is a unit box: it is shrunk and set on the torso's front.
         /// </summary>
-        private static readonly Matrix PACK_ON_BODY = Matrix.CreateScale(0.3f, 0.35f, 0.15f) * Matrix.CreateTranslation(0, 0, 0.2f);
+        private static readonly Matrix PACK_ON_BODY = Matrix.CreateScale(0.3f, 0.35f, 0.15f) * Matrix.CreateTranslation(0, 0, -0.2f);
 
         public HumanProjectile(GameObject parent)
             : base("HumanProjectile", parent)
@@ -33,11 +33,19 @@ namespace Demolition
         public void SetPositionOnLauncher(Matrix transform)
         {
             Ragdoll.SetTransform(transform);
+            PlacePack();
         }
 
         private void OnUpdate(GameTime gameTime)
         {
-            // The pack reads its own transform for the blast point.
+            PlacePack();
+        }
+
+        /// <summary>
+        /// The pack reads its own transform for the blast point.
+        /// </summary>
+        private void PlacePack()
+        {
             ExplosivePack pack = Children.OfType<ExplosivePack>().FirstOrDefault();
             if (pack != null)
             {
