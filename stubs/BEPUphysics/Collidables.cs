@@ -55,8 +55,7 @@ namespace BEPUphysics.Collidables
                 m_Material = value;
                 if (m_Body != null)
                 {
-                    m_Body.Friction = value.Friction;
-                    m_Body.Restitution = value.Restitution;
+                    (m_Body.Friction, m_Body.Restitution) = (value.Friction, value.Restitution);
                 }
             }
         }

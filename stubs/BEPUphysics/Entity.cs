@@ -12,8 +12,8 @@ namespace BEPUphysics.Entities
 {
     /// <summary>
     /// A rigid body. Made with a mass it is dynamic; made without one it is kinematic: it moves
-    /// only where it is put and is pushed by neither collisions nor impulses. While the entity is in
-    /// a space a Jitter2 body carries its state; outside one the entity keeps its own.
+    /// only where it is put and is pushed by neither collisions nor impulses. In a space a Jitter2
+    /// body carries its state; outside one the entity keeps its pose and settings itself.
     /// </summary>
     public abstract class Entity : ISpaceObject, ICollisionRulesOwner
     {
@@ -92,7 +92,7 @@ namespace BEPUphysics.Entities
         }
 
         /// <summary>
-        /// Zero while the entity is outside a space.
+        /// Zero outside a space.
         /// </summary>
         public Vector3 LinearVelocity
         {
@@ -109,12 +109,7 @@ namespace BEPUphysics.Entities
         /// </summary>
         public float LinearDamping
         {
-            get { return m_LinearDamping; }
-            set
-            {
-                m_LinearDamping = value;
-                ApplyDamping();
-            }
+            set { m_LinearDamping = value; ApplySettings(); }
         }
 
         /// <summary>
@@ -122,56 +117,37 @@ namespace BEPUphysics.Entities
         /// </summary>
         public float AngularDamping
         {
-            get { return m_AngularDamping; }
-            set
-            {
-                m_AngularDamping = value;
-                ApplyDamping();
-            }
+            set { m_AngularDamping = value; ApplySettings(); }
         }
 
         public bool IsAffectedByGravity
         {
-            get { return m_IsAffectedByGravity; }
-            set
-            {
-                m_IsAffectedByGravity = value;
-                if (m_Body != null)
-                {
-                    m_Body.AffectedByGravity = value;
-                }
-            }
+            set { m_IsAffectedByGravity = value; ApplySettings(); }
         }
 
         /// <summary>
-        /// An always active entity never goes to sleep, and neither does its island.
+        /// An always active entity never sleeps, and neither does its island.
         /// </summary>
         public bool IsAlwaysActive
         {
-            get { return m_IsAlwaysActive; }
-            set
-            {
-                m_IsAlwaysActive = value;
-                if (m_Body != null)
-                {
-                    m_Body.DeactivationTime = value ? TimeSpan.MaxValue : TimeSpan.FromSeconds(1);
-                    m_Body.SetActivationState(true);
-                }
-            }
+            set { m_IsAlwaysActive = value; ApplySettings(); }
         }
 
         /// <summary>
-        /// False while asleep or outside a space. Setting it wakes or sleeps the body from the
-        /// next step on.
+        /// False while asleep or outside a space. Setting it wakes or sleeps the body.
         /// </summary>
         public bool IsActive
         {
             get { return m_Body != null && m_Body.IsActive; }
             set
             {
-                if (m_Body != null)
+                if (m_Body != null && value)
                 {
-                    m_Body.SetActivationState(value);
+                    m_Space.Wake(m_Body);
+                }
+                else if (m_Body != null)
+                {
+                    m_Body.SetActivationState(false);
                 }
             }
         }
@@ -186,29 +162,13 @@ namespace BEPUphysics.Entities
         /// </summary>
         public PositionUpdateMode PositionUpdateMode
         {
-            get { return m_PositionUpdateMode; }
-            set
-            {
-                m_PositionUpdateMode = value;
-                if (m_Body != null)
-                {
-                    m_Body.EnableCcd = value == PositionUpdateMode.Continuous;
-                }
-            }
+            set { m_PositionUpdateMode = value; ApplySettings(); }
         }
 
         public Material Material
         {
             get { return m_Material; }
-            set
-            {
-                m_Material = value;
-                if (m_Body != null)
-                {
-                    m_Body.Friction = value.Friction;
-                    m_Body.Restitution = value.Restitution;
-                }
-            }
+            set { m_Material = value; ApplySettings(); }
         }
 
         /// <summary>
@@ -229,7 +189,7 @@ namespace BEPUphysics.Entities
         }
 
         /// <summary>
-        /// The entity's shape in its local frame; a new one is made each time the entity enters a
+        /// The shape in the entity's frame; a new one is made each time the entity enters a
         /// space, since a Jitter2 shape belongs to one body.
         /// </summary>
         internal RigidBodyShape Shape
@@ -257,6 +217,7 @@ namespace BEPUphysics.Entities
 
         void ISpaceObject.OnAdded(Space space)
         {
+            m_Space = space;
             m_Shape = CreateShape();
             m_Body = space.World.CreateRigidBody();
             m_Body.Tag = CollisionInformation;
@@ -271,14 +232,7 @@ namespace BEPUphysics.Entities
             }
             Position = m_Position;
             Orientation = m_Orientation;
-            IsAffectedByGravity = m_IsAffectedByGravity;
-            PositionUpdateMode = m_PositionUpdateMode;
-            Material = m_Material;
-            ApplyDamping();
-            if (m_IsAlwaysActive)
-            {
-                IsAlwaysActive = true;
-            }
+            ApplySettings();
             space.AddEntity(this);
         }
 
@@ -289,17 +243,24 @@ namespace BEPUphysics.Entities
             space.RemoveEntity(this);
             space.World.Remove(m_Body);
             m_Body = null;
+            m_Space = null;
         }
 
         /// <summary>
         /// Jitter2 damps per step: the per-second fraction d becomes 1 - (1 - d)^(step length).
         /// </summary>
-        private void ApplyDamping()
+        private void ApplySettings()
         {
-            if (m_Body != null)
+            if (m_Body == null)
             {
-                m_Body.Damping = (PerStep(m_LinearDamping), PerStep(m_AngularDamping));
+                return;
             }
+            m_Body.AffectedByGravity = m_IsAffectedByGravity;
+            m_Body.EnableCcd = m_PositionUpdateMode == PositionUpdateMode.Continuous;
+            m_Body.Friction = m_Material.Friction;
+            m_Body.Restitution = m_Material.Restitution;
+            m_Body.Damping = (PerStep(m_LinearDamping), PerStep(m_AngularDamping));
+            m_Body.DeactivationTime = m_IsAlwaysActive ? TimeSpan.MaxValue : TimeSpan.FromSeconds(1);
         }
 
         private static float PerStep(float damping)
@@ -308,6 +269,7 @@ namespace BEPUphysics.Entities
         }
 
         private readonly float m_Mass;
+        private Space m_Space;
         private RigidBody m_Body;
         private RigidBodyShape m_Shape;
         private Vector3 m_Position;

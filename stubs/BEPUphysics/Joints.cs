@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using BEPUphysics.Constraints.TwoEntity.Joints;
 using BEPUphysics.Entities;
 using Jitter2;
+using Jitter2.Dynamics;
 using Jitter2.Dynamics.Constraints;
+using Jitter2.LinearMath;
 using Microsoft.Xna.Framework;
 using JDistanceLimit = Jitter2.Dynamics.Constraints.DistanceLimit;
 using JWeldJoint = Jitter2.Dynamics.Constraints.WeldJoint;
@@ -11,111 +13,64 @@ using JWeldJoint = Jitter2.Dynamics.Constraints.WeldJoint;
 namespace BEPUphysics.Constraints
 {
     /// <summary>
-    /// Base of the joints and motors. Anchors and axes given in world space are kept in the
-    /// frames of the entities they belong to; the Jitter2 constraints are made from them when the
-    /// joint enters a space (its entities must be in that space) and removed when it leaves. For
-    /// two entities A and B, Jitter2's first body is B and its second is A, so limits and servo
-    /// goals measure A relative to B.
+    /// Base of the joints and motors. Its Jitter2 constraints are made when it enters a space,
+    /// from the world-space anchors and axes it was given and the poses its entities (already in
+    /// that space) have then; they are removed when it leaves. For two entities A and B, Jitter2's
+    /// first body is B and its second is A, so limits and servo goals measure A relative to B.
     /// </summary>
     public abstract class SolverUpdateable : ISpaceObject
     {
-        internal SolverUpdateable()
+        internal SolverUpdateable(Entity connectionA, Entity connectionB)
         {
+            m_ConnectionA = connectionA;
+            m_ConnectionB = connectionB;
         }
 
         void ISpaceObject.OnAdded(Space space)
         {
-            m_World = space.World;
             Build(space.World, m_Constraints);
         }
 
         void ISpaceObject.OnRemoved(Space space)
         {
-            // Removing an entity already took away the constraints on it.
+            // Removing an entity already took away its constraints. Jitter2 leaves sleeping bodies
+            // asleep when a constraint goes, so they are woken to fall or swing free.
             foreach (Constraint constraint in m_Constraints)
             {
                 if (constraint.IsValid)
                 {
-                    m_World.Remove(constraint);
+                    RigidBody body1 = constraint.Body1;
+                    RigidBody body2 = constraint.Body2;
+                    space.World.Remove(constraint);
+                    space.Wake(body1);
+                    space.Wake(body2);
                 }
             }
             m_Constraints.Clear();
-            m_World = null;
         }
 
         internal abstract void Build(World world, List<Constraint> constraints);
 
-        internal static Vector3 ToLocal(Entity entity, Vector3 point)
-        {
-            return Vector3.Transform(point, Matrix.Invert(entity.WorldTransform));
-        }
-
-        internal static Vector3 ToWorld(Entity entity, Vector3 point)
-        {
-            return Vector3.Transform(point, entity.WorldTransform);
-        }
-
-        internal static Vector3 DirectionToLocal(Entity entity, Vector3 direction)
-        {
-            return Vector3.Transform(direction, Quaternion.Inverse(entity.Orientation));
-        }
-
-        internal static Vector3 DirectionToWorld(Entity entity, Vector3 direction)
-        {
-            return Vector3.Transform(direction, entity.Orientation);
-        }
-
+        internal readonly Entity m_ConnectionA;
+        internal readonly Entity m_ConnectionB;
         private readonly List<Constraint> m_Constraints = new List<Constraint>();
-        private World m_World;
     }
 
     /// <summary>
     /// A spring: stiffness (torque per radian of error) and damping (torque per radian per
-    /// second). Over a step h Jitter2 takes them as softness 1 / (c + h k) and bias
+    /// second). For a step h Jitter2 takes them as softness 1 / (c + h k) and bias
     /// h k / (c + h k).
     /// </summary>
     public class SpringSettings
     {
-        internal SpringSettings(System.Action changed)
+        internal SpringSettings()
         {
-            m_Changed = changed;
-            m_Stiffness = 600000;
-            m_Damping = 90000;
+            StiffnessConstant = 600000;
+            DampingConstant = 90000;
         }
 
-        public float StiffnessConstant
-        {
-            get { return m_Stiffness; }
-            set
-            {
-                m_Stiffness = value;
-                m_Changed();
-            }
-        }
-
-        public float DampingConstant
-        {
-            get { return m_Damping; }
-            set
-            {
-                m_Damping = value;
-                m_Changed();
-            }
-        }
-
-        internal float Softness
-        {
-            get { return 1f / (m_Damping + Space.TIME_STEP * m_Stiffness); }
-        }
-
-        internal float Bias
-        {
-            get { return Space.TIME_STEP * m_Stiffness / (m_Damping + Space.TIME_STEP * m_Stiffness); }
-        }
-
-        private readonly System.Action m_Changed;
-        private float m_Stiffness;
-        private float m_Damping;
+        public float StiffnessConstant { get; set; }
+        public float DampingConstant { get; set; }
     }
 }
 
@@ -127,37 +82,30 @@ namespace BEPUphysics.Constraints.SolverGroups
     public class RevoluteJoint : SolverUpdateable
     {
         public RevoluteJoint(Entity connectionA, Entity connectionB, Vector3 anchor, Vector3 freeAxis)
+            : base(connectionA, connectionB)
         {
-            m_ConnectionA = connectionA;
-            m_ConnectionB = connectionB;
-            m_Anchor = ToLocal(connectionB, anchor);
-            m_Axis = DirectionToLocal(connectionB, freeAxis);
+            m_Anchor = anchor.ToJitter();
+            m_Axis = freeAxis.ToJitter();
         }
 
         internal override void Build(World world, List<Constraint> constraints)
         {
-            HingeJoint hinge = new HingeJoint(world, m_ConnectionB.Body, m_ConnectionA.Body,
-                ToWorld(m_ConnectionB, m_Anchor).ToJitter(), DirectionToWorld(m_ConnectionB, m_Axis).ToJitter());
-            constraints.AddRange(hinge.Constraints);
+            constraints.AddRange(new HingeJoint(world, m_ConnectionB.Body, m_ConnectionA.Body, m_Anchor, m_Axis).Constraints);
         }
 
-        private readonly Entity m_ConnectionA;
-        private readonly Entity m_ConnectionB;
-        private readonly Vector3 m_Anchor;
-        private readonly Vector3 m_Axis;
+        private readonly JVector m_Anchor;
+        private readonly JVector m_Axis;
     }
 
     /// <summary>
-    /// Holds two entities together as they are, at the midpoint of their positions, until it is
-    /// removed from the space.
+    /// Holds two entities together as they are, about the midpoint of their positions, until it
+    /// is removed from the space.
     /// </summary>
     public class WeldJoint : SolverUpdateable
     {
         public WeldJoint(Entity connectionA, Entity connectionB)
+            : base(connectionA, connectionB)
         {
-            m_ConnectionA = connectionA;
-            m_ConnectionB = connectionB;
-            m_Anchor = ToLocal(connectionA, (connectionA.Position + connectionB.Position) / 2);
             BallSocketJoint = new BallSocketJoint();
         }
 
@@ -168,14 +116,12 @@ namespace BEPUphysics.Constraints.SolverGroups
 
         internal override void Build(World world, List<Constraint> constraints)
         {
-            JWeldJoint weld = new JWeldJoint(world, m_ConnectionA.Body, m_ConnectionB.Body, ToWorld(m_ConnectionA, m_Anchor).ToJitter());
+            Vector3 anchor = (m_ConnectionA.Position + m_ConnectionB.Position) / 2;
+            JWeldJoint weld = new JWeldJoint(world, m_ConnectionA.Body, m_ConnectionB.Body, anchor.ToJitter());
             BallSocketJoint.Constraint = weld.BallSocket;
             constraints.AddRange(weld.Constraints);
         }
 
-        private readonly Entity m_ConnectionA;
-        private readonly Entity m_ConnectionB;
-        private readonly Vector3 m_Anchor;
     }
 }
 
@@ -187,31 +133,38 @@ namespace BEPUphysics.Constraints.TwoEntity.Joints
     public class DistanceJoint : SolverUpdateable
     {
         public DistanceJoint(Entity connectionA, Entity connectionB, Vector3 anchorA, Vector3 anchorB)
+            : base(connectionA, connectionB)
         {
-            ConnectionA = connectionA;
-            ConnectionB = connectionB;
-            LocalAnchorA = ToLocal(connectionA, anchorA);
-            LocalAnchorB = ToLocal(connectionB, anchorB);
+            LocalAnchorA = Vector3.Transform(anchorA, Matrix.Invert(connectionA.WorldTransform));
+            LocalAnchorB = Vector3.Transform(anchorB, Matrix.Invert(connectionB.WorldTransform));
             m_Distance = (anchorB - anchorA).Length();
         }
 
-        public Entity ConnectionA { get; private set; }
-        public Entity ConnectionB { get; private set; }
+        public Entity ConnectionA
+        {
+            get { return m_ConnectionA; }
+        }
+
+        public Entity ConnectionB
+        {
+            get { return m_ConnectionB; }
+        }
 
         /// <summary>
-        /// The anchor on A in A's local frame.
+        /// The anchor on A in A's frame.
         /// </summary>
         public Vector3 LocalAnchorA { get; private set; }
 
         /// <summary>
-        /// The anchor on B in B's local frame.
+        /// The anchor on B in B's frame.
         /// </summary>
         public Vector3 LocalAnchorB { get; private set; }
 
         internal override void Build(World world, List<Constraint> constraints)
         {
             JDistanceLimit limit = world.CreateConstraint<JDistanceLimit>(ConnectionA.Body, ConnectionB.Body);
-            limit.Initialize(ToWorld(ConnectionA, LocalAnchorA).ToJitter(), ToWorld(ConnectionB, LocalAnchorB).ToJitter());
+            limit.Initialize(Vector3.Transform(LocalAnchorA, ConnectionA.WorldTransform).ToJitter(),
+                Vector3.Transform(LocalAnchorB, ConnectionB.WorldTransform).ToJitter());
             limit.TargetDistance = m_Distance;
             constraints.Add(limit);
         }
@@ -225,27 +178,23 @@ namespace BEPUphysics.Constraints.TwoEntity.Joints
     public class PointOnPlaneJoint : SolverUpdateable
     {
         public PointOnPlaneJoint(Entity connectionA, Entity connectionB, Vector3 planeAnchor, Vector3 planeNormal, Vector3 pointAnchor)
+            : base(connectionA, connectionB)
         {
-            m_ConnectionA = connectionA;
-            m_ConnectionB = connectionB;
-            m_PlaneAnchor = ToLocal(connectionA, planeAnchor);
-            m_PlaneNormal = DirectionToLocal(connectionA, planeNormal);
-            m_PointAnchor = ToLocal(connectionB, pointAnchor);
+            m_PlaneAnchor = planeAnchor.ToJitter();
+            m_PlaneNormal = planeNormal.ToJitter();
+            m_PointAnchor = pointAnchor.ToJitter();
         }
 
         internal override void Build(World world, List<Constraint> constraints)
         {
             PointOnPlane joint = world.CreateConstraint<PointOnPlane>(m_ConnectionA.Body, m_ConnectionB.Body);
-            joint.Initialize(DirectionToWorld(m_ConnectionA, m_PlaneNormal).ToJitter(),
-                ToWorld(m_ConnectionA, m_PlaneAnchor).ToJitter(), ToWorld(m_ConnectionB, m_PointAnchor).ToJitter());
+            joint.Initialize(m_PlaneNormal, m_PlaneAnchor, m_PointAnchor);
             constraints.Add(joint);
         }
 
-        private readonly Entity m_ConnectionA;
-        private readonly Entity m_ConnectionB;
-        private readonly Vector3 m_PlaneAnchor;
-        private readonly Vector3 m_PlaneNormal;
-        private readonly Vector3 m_PointAnchor;
+        private readonly JVector m_PlaneAnchor;
+        private readonly JVector m_PlaneNormal;
+        private readonly JVector m_PointAnchor;
     }
 
     /// <summary>
@@ -273,45 +222,38 @@ namespace BEPUphysics.Constraints.TwoEntity.JointLimits
 {
     /// <summary>
     /// Limits how far A turns relative to B about the axis, counted from their poses when the
-    /// limit enters the space. The measurement axis is not needed for that.
+    /// limit enters the space; the measurement axis is not needed for that.
     /// </summary>
     public class RevoluteLimit : SolverUpdateable
     {
         public RevoluteLimit(Entity connectionA, Entity connectionB, Vector3 axis, Vector3 measurementAxis, float minimumAngle, float maximumAngle)
+            : base(connectionA, connectionB)
         {
-            m_ConnectionA = connectionA;
-            m_ConnectionB = connectionB;
-            m_AxisA = DirectionToLocal(connectionA, axis);
-            m_AxisB = DirectionToLocal(connectionB, axis);
-            m_Limit = new AngularLimit(Jitter2.LinearMath.JAngle.FromRadian(minimumAngle), Jitter2.LinearMath.JAngle.FromRadian(maximumAngle));
+            m_Axis = axis.ToJitter();
+            m_Limit = new AngularLimit(JAngle.FromRadian(minimumAngle), JAngle.FromRadian(maximumAngle));
         }
 
         internal override void Build(World world, List<Constraint> constraints)
         {
             TwistAngle twist = world.CreateConstraint<TwistAngle>(m_ConnectionB.Body, m_ConnectionA.Body);
-            twist.Initialize(DirectionToWorld(m_ConnectionB, m_AxisB).ToJitter(), DirectionToWorld(m_ConnectionA, m_AxisA).ToJitter(), m_Limit);
+            twist.Initialize(m_Axis, m_Axis, m_Limit);
             constraints.Add(twist);
         }
 
-        private readonly Entity m_ConnectionA;
-        private readonly Entity m_ConnectionB;
-        private readonly Vector3 m_AxisA;
-        private readonly Vector3 m_AxisB;
+        private readonly JVector m_Axis;
         private readonly AngularLimit m_Limit;
     }
 
     /// <summary>
-    /// Keeps the distance between two anchors between a minimum and a maximum, both of which can
-    /// change at any time.
+    /// Keeps the distance between two anchors between a minimum and a maximum, both changeable.
     /// </summary>
     public class DistanceLimit : SolverUpdateable
     {
         public DistanceLimit(Entity connectionA, Entity connectionB, Vector3 anchorA, Vector3 anchorB, float minimumLength, float maximumLength)
+            : base(connectionA, connectionB)
         {
-            m_ConnectionA = connectionA;
-            m_ConnectionB = connectionB;
-            m_AnchorA = ToLocal(connectionA, anchorA);
-            m_AnchorB = ToLocal(connectionB, anchorB);
+            m_AnchorA = anchorA.ToJitter();
+            m_AnchorB = anchorB.ToJitter();
             m_Minimum = minimumLength;
             m_Maximum = maximumLength;
         }
@@ -319,27 +261,19 @@ namespace BEPUphysics.Constraints.TwoEntity.JointLimits
         public float MinimumLength
         {
             get { return m_Minimum; }
-            set
-            {
-                m_Minimum = value;
-                ApplyLimits();
-            }
+            set { m_Minimum = value; ApplyLimits(); }
         }
 
         public float MaximumLength
         {
             get { return m_Maximum; }
-            set
-            {
-                m_Maximum = value;
-                ApplyLimits();
-            }
+            set { m_Maximum = value; ApplyLimits(); }
         }
 
         internal override void Build(World world, List<Constraint> constraints)
         {
             m_Limit = world.CreateConstraint<JDistanceLimit>(m_ConnectionA.Body, m_ConnectionB.Body);
-            m_Limit.Initialize(ToWorld(m_ConnectionA, m_AnchorA).ToJitter(), ToWorld(m_ConnectionB, m_AnchorB).ToJitter());
+            m_Limit.Initialize(m_AnchorA, m_AnchorB);
             ApplyLimits();
             constraints.Add(m_Limit);
         }
@@ -359,10 +293,8 @@ namespace BEPUphysics.Constraints.TwoEntity.JointLimits
             }
         }
 
-        private readonly Entity m_ConnectionA;
-        private readonly Entity m_ConnectionB;
-        private readonly Vector3 m_AnchorA;
-        private readonly Vector3 m_AnchorB;
+        private readonly JVector m_AnchorA;
+        private readonly JVector m_AnchorB;
         private float m_Minimum;
         private float m_Maximum;
         private JDistanceLimit m_Limit;

@@ -13,9 +13,8 @@ namespace BEPUphysics.Materials
     {
         public Material(float staticFriction, float kineticFriction, float bounciness)
         {
-            StaticFriction = staticFriction;
-            KineticFriction = kineticFriction;
-            Bounciness = bounciness;
+            Friction = ToFriction(staticFriction, kineticFriction);
+            Restitution = ToRestitution(bounciness);
         }
 
         /// <summary>
@@ -26,19 +25,8 @@ namespace BEPUphysics.Materials
         {
         }
 
-        public float StaticFriction { get; private set; }
-        public float KineticFriction { get; private set; }
-        public float Bounciness { get; private set; }
-
-        internal float Friction
-        {
-            get { return ToFriction(StaticFriction, KineticFriction); }
-        }
-
-        internal float Restitution
-        {
-            get { return ToRestitution(Bounciness); }
-        }
+        internal float Friction { get; private set; }
+        internal float Restitution { get; private set; }
 
         internal static float ToFriction(float staticFriction, float kineticFriction)
         {

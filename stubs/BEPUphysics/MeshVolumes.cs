@@ -60,24 +60,20 @@ namespace BEPUphysics.DataStructures
                     }
 
                     // Part indices count from the part's first vertex.
-                    int indexCount = part.PrimitiveCount * 3;
+                    int[] partIndices = new int[part.PrimitiveCount * 3];
                     if (part.IndexBuffer.IndexElementSize == IndexElementSize.SixteenBits)
                     {
-                        ushort[] partIndices = new ushort[indexCount];
-                        part.IndexBuffer.GetData(part.StartIndex * 2, partIndices, 0, indexCount);
-                        foreach (ushort index in partIndices)
-                        {
-                            indexList.Add(firstVertex + index);
-                        }
+                        ushort[] shortIndices = new ushort[partIndices.Length];
+                        part.IndexBuffer.GetData(part.StartIndex * 2, shortIndices, 0, shortIndices.Length);
+                        shortIndices.CopyTo(partIndices, 0);
                     }
                     else
                     {
-                        int[] partIndices = new int[indexCount];
-                        part.IndexBuffer.GetData(part.StartIndex * 4, partIndices, 0, indexCount);
-                        foreach (int index in partIndices)
-                        {
-                            indexList.Add(firstVertex + index);
-                        }
+                        part.IndexBuffer.GetData(part.StartIndex * 4, partIndices, 0, partIndices.Length);
+                    }
+                    foreach (int index in partIndices)
+                    {
+                        indexList.Add(firstVertex + index);
                     }
                 }
             }

@@ -1,5 +1,4 @@
 // Replacement for BEPUphysics v1 over Jitter2 2.13.0: only the types and members the game calls.
-using System;
 using System.Collections.Generic;
 using BEPUphysics.Constraints.TwoEntity.Motors;
 using BEPUphysics.Entities;
@@ -23,82 +22,64 @@ namespace BEPUphysics.Constraints.TwoEntity.Motors
     }
 
     /// <summary>
-    /// How a motor drives its entities. A servo is a Jitter2 AngularServo with unlimited torque.
+    /// How a motor drives its entities: a Jitter2 AngularServo with unlimited torque, which takes
+    /// the settings before every step.
     /// </summary>
     public class MotorSettings
     {
         internal MotorSettings()
         {
-            Servo = new ServoSettings(Apply);
+            Servo = new ServoSettings();
         }
 
-        public MotorMode Mode
-        {
-            get { return m_Mode; }
-            set
-            {
-                m_Mode = value;
-                Apply();
-            }
-        }
-
+        public MotorMode Mode { get; set; }
         public ServoSettings Servo { get; private set; }
 
         /// <summary>
-        /// Makes the servo constraint between two bodies; body 2 is driven toward the goal
-        /// orientation relative to body 1.
+        /// Makes the servo, which turns body 2 toward the goal relative to body 1.
         /// </summary>
         internal void Build(World world, RigidBody body1, RigidBody body2, List<Constraint> constraints)
         {
+            m_World = world;
             m_Servo = world.CreateConstraint<AngularServo>(body1, body2);
             m_Servo.Initialize(Servo.Goal.ToJitter());
             m_Servo.MaximumTorque = float.PositiveInfinity;
-            Apply();
+            world.PreStep += Apply;
             constraints.Add(m_Servo);
         }
 
-        private void Apply()
+        private void Apply(TimeStep timeStep)
         {
-            if (m_Servo != null && m_Servo.IsValid)
+            if (!m_Servo.IsValid)
             {
-                m_Servo.IsEnabled = m_Mode == MotorMode.Servomechanism;
-                m_Servo.TargetRelativeOrientation = Servo.Goal.ToJitter();
-                m_Servo.Softness = Servo.SpringSettings.Softness;
-                m_Servo.Bias = Servo.SpringSettings.Bias;
+                m_World.PreStep -= Apply;
+                return;
             }
+            float stiffness = Servo.SpringSettings.StiffnessConstant * Space.TIME_STEP;
+            m_Servo.IsEnabled = Mode == MotorMode.Servomechanism;
+            m_Servo.TargetRelativeOrientation = Quaternion.Normalize(Servo.Goal).ToJitter();
+            m_Servo.Softness = 1f / (Servo.SpringSettings.DampingConstant + stiffness);
+            m_Servo.Bias = stiffness * m_Servo.Softness;
         }
 
-        private MotorMode m_Mode;
+        private World m_World;
         private AngularServo m_Servo;
     }
 
     public class ServoSettings
     {
-        internal ServoSettings(Action changed)
+        internal ServoSettings()
         {
-            m_Changed = changed;
-            m_Goal = Quaternion.Identity;
-            SpringSettings = new SpringSettings(changed);
+            Goal = Quaternion.Identity;
+            SpringSettings = new SpringSettings();
         }
 
         /// <summary>
         /// The orientation to reach: for one entity its orientation in the world, for two the
         /// orientation of A relative to B, in B's frame.
         /// </summary>
-        public Quaternion Goal
-        {
-            get { return m_Goal; }
-            set
-            {
-                m_Goal = Quaternion.Normalize(value);
-                m_Changed();
-            }
-        }
-
+        public Quaternion Goal { get; set; }
         public SpringSettings SpringSettings { get; private set; }
-
-        private readonly Action m_Changed;
-        private Quaternion m_Goal;
     }
 
     /// <summary>
@@ -107,9 +88,8 @@ namespace BEPUphysics.Constraints.TwoEntity.Motors
     public class AngularMotor : SolverUpdateable
     {
         public AngularMotor(Entity connectionA, Entity connectionB)
+            : base(connectionA, connectionB)
         {
-            m_ConnectionA = connectionA;
-            m_ConnectionB = connectionB;
             Settings = new MotorSettings();
         }
 
@@ -119,9 +99,6 @@ namespace BEPUphysics.Constraints.TwoEntity.Motors
         {
             Settings.Build(world, m_ConnectionB.Body, m_ConnectionA.Body, constraints);
         }
-
-        private readonly Entity m_ConnectionA;
-        private readonly Entity m_ConnectionB;
     }
 }
 
@@ -133,8 +110,8 @@ namespace BEPUphysics.Constraints.SingleEntity
     public class SingleEntityAngularMotor : SolverUpdateable
     {
         public SingleEntityAngularMotor(Entity entity)
+            : base(entity, null)
         {
-            m_Entity = entity;
             Settings = new MotorSettings();
         }
 
@@ -142,9 +119,7 @@ namespace BEPUphysics.Constraints.SingleEntity
 
         internal override void Build(World world, List<Constraint> constraints)
         {
-            Settings.Build(world, world.NullBody, m_Entity.Body, constraints);
+            Settings.Build(world, world.NullBody, m_ConnectionA.Body, constraints);
         }
-
-        private readonly Entity m_Entity;
     }
 }

@@ -110,12 +110,33 @@ namespace BEPUphysics
         internal void RemoveEntity(Entity entity)
         {
             m_Entities.Remove(entity);
-            m_PendingPairs.RemoveAll(p => p.Body1 == entity.Body || p.Body2 == entity.Body);
+            m_Pending.RemoveAll(p => p.Body1 == entity.Body || p.Body2 == entity.Body);
+        }
+
+        /// <summary>
+        /// Wakes a dynamic body now and once more after the next step, since an island that
+        /// reaches its sleep time in that step would otherwise fall asleep again at once.
+        /// </summary>
+        internal void Wake(RigidBody body)
+        {
+            if (body.MotionType == MotionType.Dynamic)
+            {
+                body.SetActivationState(true);
+                m_Waking.Add(body);
+            }
         }
 
         private void Step()
         {
             World.Step(TIME_STEP, ThreadManager.ThreadCount > 0);
+            foreach (RigidBody body in m_Waking)
+            {
+                if (body.IsValid)
+                {
+                    body.SetActivationState(true);
+                }
+            }
+            m_Waking.Clear();
             RaiseCollisionEvents();
 
             m_Updated.Clear();
@@ -130,35 +151,21 @@ namespace BEPUphysics
         }
 
         /// <summary>
-        /// Jitter2 reports a new pair while it steps; the pair is kept until a step has solved it
-        /// with a positive normal impulse, so the event carries the force of the real hit. A
+        /// Jitter2 reports a new pair while it steps. The pair waits until a step has solved it
+        /// with a positive normal impulse, so the event carries the force of the real hit; a
         /// predicted contact that never touches raises nothing.
         /// </summary>
         private void OnBeginCollide(Arbiter arbiter)
         {
-            if (!HasHandlers(arbiter.Body1) && !HasHandlers(arbiter.Body2))
+            if ((HasHandlers(arbiter.Body1) || HasHandlers(arbiter.Body2)) && !m_Pending.Exists(p => p.Arbiter == arbiter))
             {
-                return;
+                m_Pending.Add((arbiter, arbiter.Body1, arbiter.Body2));
             }
-            foreach (PendingPair pending in m_PendingPairs)
-            {
-                if (pending.Arbiter == arbiter)
-                {
-                    return;
-                }
-            }
-            m_PendingPairs.Add(new PendingPair { Arbiter = arbiter, Body1 = arbiter.Body1, Body2 = arbiter.Body2 });
         }
 
         private void OnEndCollide(Arbiter arbiter)
         {
-            for (int i = m_PendingPairs.Count - 1; i >= 0; i--)
-            {
-                if (m_PendingPairs[i].Arbiter == arbiter)
-                {
-                    m_PendingPairs.RemoveAt(i);
-                }
-            }
+            m_Pending.RemoveAll(p => p.Arbiter == arbiter);
         }
 
         private static bool HasHandlers(RigidBody body)
@@ -170,57 +177,41 @@ namespace BEPUphysics
         private void RaiseCollisionEvents()
         {
             m_Raising.Clear();
-            m_Raising.AddRange(m_PendingPairs);
-            foreach (PendingPair pending in m_Raising)
+            m_Raising.AddRange(m_Pending);
+            foreach ((Arbiter Arbiter, RigidBody Body1, RigidBody Body2) pending in m_Raising)
             {
-                // A handler may have removed an entity, and with it this pair.
-                if (!m_PendingPairs.Contains(pending))
-                {
-                    continue;
-                }
                 Arbiter arbiter = pending.Arbiter;
-                // Jitter2 pools arbiters, so one that now joins other bodies has ended.
-                if (arbiter.Handle.IsZero || arbiter.Body1 != pending.Body1 || arbiter.Body2 != pending.Body2)
+                // A handler may have removed an entity and with it the pair. Jitter2 pools
+                // arbiters, so one that now joins other bodies has ended.
+                if (!m_Pending.Contains(pending) || arbiter.Handle.IsZero || arbiter.Body1 != pending.Body1 || arbiter.Body2 != pending.Body2)
                 {
-                    m_PendingPairs.Remove(pending);
+                    m_Pending.Remove(pending);
                     continue;
                 }
 
-                CollidablePairHandler pair = new CollidablePairHandler();
+                // Bits 4 to 7 of the usage mask mark the contacts used in the last solve.
                 ref ContactData data = ref arbiter.Handle.Data;
-                uint solved = data.UsageMask >> 4;
-                AddContact(pair, data.Contact0.Impulse, solved & ContactData.MaskContact0);
-                AddContact(pair, data.Contact1.Impulse, solved & ContactData.MaskContact1);
-                AddContact(pair, data.Contact2.Impulse, solved & ContactData.MaskContact2);
-                AddContact(pair, data.Contact3.Impulse, solved & ContactData.MaskContact3);
+                float[] impulses = { data.Contact0.Impulse, data.Contact1.Impulse, data.Contact2.Impulse, data.Contact3.Impulse };
+                CollidablePairHandler pair = new CollidablePairHandler();
+                for (int i = 0; i < 4; i++)
+                {
+                    if ((data.UsageMask & (16u << i)) != 0)
+                    {
+                        pair.Contacts.Add(new ContactInformation { NormalForce = impulses[i] });
+                    }
+                }
+                pair.Contacts.Sort((x, y) => y.NormalForce.CompareTo(x.NormalForce));
                 if (pair.Contacts.Count == 0 || pair.Contacts[0].NormalForce <= 0)
                 {
                     continue;
                 }
 
-                m_PendingPairs.Remove(pending);
+                m_Pending.Remove(pending);
                 Collidable a = (Collidable)arbiter.Body1.Tag;
                 Collidable b = (Collidable)arbiter.Body2.Tag;
                 (a as EntityCollidable)?.Events.Raise((EntityCollidable)a, b, pair);
                 (b as EntityCollidable)?.Events.Raise((EntityCollidable)b, a, pair);
             }
-        }
-
-        /// <summary>
-        /// Keeps the contacts ordered by normal impulse, largest first.
-        /// </summary>
-        private static void AddContact(CollidablePairHandler pair, float impulse, uint solved)
-        {
-            if (solved == 0)
-            {
-                return;
-            }
-            int index = 0;
-            while (index < pair.Contacts.Count && pair.Contacts[index].NormalForce >= impulse)
-            {
-                index++;
-            }
-            pair.Contacts.Insert(index, new ContactInformation { NormalForce = impulse });
         }
 
         /// <summary>
@@ -270,17 +261,11 @@ namespace BEPUphysics
             private readonly TriangleEdgeCollisionFilter m_EdgeFilter = new TriangleEdgeCollisionFilter();
         }
 
-        private sealed class PendingPair
-        {
-            public Arbiter Arbiter;
-            public RigidBody Body1;
-            public RigidBody Body2;
-        }
-
         private readonly List<Entity> m_Entities = new List<Entity>();
         private readonly List<Entity> m_Updated = new List<Entity>();
-        private readonly List<PendingPair> m_PendingPairs = new List<PendingPair>();
-        private readonly List<PendingPair> m_Raising = new List<PendingPair>();
+        private readonly List<(Arbiter Arbiter, RigidBody Body1, RigidBody Body2)> m_Pending = new List<(Arbiter, RigidBody, RigidBody)>();
+        private readonly List<(Arbiter Arbiter, RigidBody Body1, RigidBody Body2)> m_Raising = new List<(Arbiter, RigidBody, RigidBody)>();
+        private readonly List<RigidBody> m_Waking = new List<RigidBody>();
         private readonly DynamicTree.RayCastFilterPre m_RayPreFilter;
         private Func<BroadPhaseEntry, bool> m_RayFilter;
         private float m_TimeRemainder;
