@@ -29,9 +29,6 @@ namespace BEPUphysics.BroadPhaseSystems
         public QueryAccelerator QueryAccelerator { get; private set; }
     }
 
-    /// <summary>
-    /// Bounding-volume queries on Jitter2's dynamic tree.
-    /// </summary>
     public class QueryAccelerator
     {
         internal QueryAccelerator(World world)

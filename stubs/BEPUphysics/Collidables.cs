@@ -88,9 +88,6 @@ namespace BEPUphysics.Collidables
 
 namespace BEPUphysics.Collidables.MobileCollidables
 {
-    /// <summary>
-    /// The collision side of an entity.
-    /// </summary>
     public class EntityCollidable : Collidable
     {
         internal EntityCollidable(Entity entity)
@@ -121,11 +118,7 @@ namespace BEPUphysics.Collidables.MobileCollidables
             JVector direction = ray.Direction.ToJitter();
             bool hit = NarrowPhase.RayCast(in shape, in orientation, in position, in origin, in direction, out float lambda, out JVector normal)
                 && lambda <= maximumLength;
-            rayHit = new RayHit();
-            if (hit)
-            {
-                rayHit = new RayHit { Location = ray.Position + ray.Direction * lambda, Normal = normal.ToXna(), T = lambda };
-            }
+            rayHit = new RayHit(ray, lambda, normal);
             return hit;
         }
     }
@@ -151,9 +144,6 @@ namespace BEPUphysics.Collidables.Events
 {
     public delegate void InitialCollisionDetectedEventHandler<T>(T sender, Collidable other, CollidablePairHandler pair);
 
-    /// <summary>
-    /// Collision events of an entity's collidable.
-    /// </summary>
     public class ContactEventManager
     {
         internal ContactEventManager()
@@ -180,9 +170,6 @@ namespace BEPUphysics.Collidables.Events
 
 namespace BEPUphysics.NarrowPhaseSystems.Pairs
 {
-    /// <summary>
-    /// A touching pair as the last step solved it.
-    /// </summary>
     public class CollidablePairHandler
     {
         internal CollidablePairHandler()

@@ -16,9 +16,6 @@ namespace BEPUphysics.CollisionRuleManagement
         NoBroadPhase
     }
 
-    /// <summary>
-    /// Owner of collision rules: entities, their collidables and static meshes.
-    /// </summary>
     public interface ICollisionRulesOwner
     {
         CollisionRules CollisionRules { get; }
@@ -44,19 +41,22 @@ namespace BEPUphysics.CollisionRuleManagement
 
         internal static bool AllowsCollision(CollisionRules a, CollisionRules b)
         {
-            CollisionRule rule = CollisionRule.Defer;
-            if (a.m_Specific == null || !a.m_Specific.TryGetValue(b, out rule))
+            CollisionRule rule = a.Specific(b);
+            if (rule == CollisionRule.Defer)
             {
-                if (b.m_Specific != null)
-                {
-                    b.m_Specific.TryGetValue(a, out rule);
-                }
+                rule = b.Specific(a);
             }
-            if (rule != CollisionRule.Defer)
+            if (rule == CollisionRule.Defer)
             {
-                return rule != CollisionRule.NoBroadPhase;
+                return a.Personal != CollisionRule.NoBroadPhase && b.Personal != CollisionRule.NoBroadPhase;
             }
-            return a.Personal != CollisionRule.NoBroadPhase && b.Personal != CollisionRule.NoBroadPhase;
+            return rule != CollisionRule.NoBroadPhase;
+        }
+
+        private CollisionRule Specific(CollisionRules other)
+        {
+            CollisionRule rule;
+            return m_Specific != null && m_Specific.TryGetValue(other, out rule) ? rule : CollisionRule.Defer;
         }
 
         private Dictionary<CollisionRules, CollisionRule> m_Specific;

@@ -91,9 +91,6 @@ namespace BEPUphysics.Entities
             }
         }
 
-        /// <summary>
-        /// Zero outside a space.
-        /// </summary>
         public Vector3 LinearVelocity
         {
             get { return m_Body != null ? m_Body.Velocity.ToXna() : Vector3.Zero; }

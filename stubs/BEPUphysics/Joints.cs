@@ -109,9 +109,6 @@ namespace BEPUphysics.Constraints.SolverGroups
             BallSocketJoint = new BallSocketJoint();
         }
 
-        /// <summary>
-        /// The linear part of the weld.
-        /// </summary>
         public BallSocketJoint BallSocketJoint { get; private set; }
 
         internal override void Build(World world, List<Constraint> constraints)
@@ -150,14 +147,8 @@ namespace BEPUphysics.Constraints.TwoEntity.Joints
             get { return m_ConnectionB; }
         }
 
-        /// <summary>
-        /// The anchor on A in A's frame.
-        /// </summary>
         public Vector3 LocalAnchorA { get; private set; }
 
-        /// <summary>
-        /// The anchor on B in B's frame.
-        /// </summary>
         public Vector3 LocalAnchorB { get; private set; }
 
         internal override void Build(World world, List<Constraint> constraints)

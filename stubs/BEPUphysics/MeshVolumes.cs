@@ -1,5 +1,6 @@
 // Replacement for BEPUphysics v1 over Jitter2 2.13.0: only the types and members the game calls.
 using System.Collections.Generic;
+using System.Linq;
 using BEPUphysics.BroadPhaseSystems;
 using BEPUphysics.DataStructures;
 using BEPUphysics.Entities;
@@ -42,15 +43,7 @@ namespace BEPUphysics.DataStructures
                 {
                     int firstVertex = vertexList.Count;
                     VertexDeclaration declaration = part.VertexBuffer.VertexDeclaration;
-                    int positionOffset = 0;
-                    foreach (VertexElement element in declaration.GetVertexElements())
-                    {
-                        if (element.VertexElementUsage == VertexElementUsage.Position)
-                        {
-                            positionOffset = element.Offset;
-                            break;
-                        }
-                    }
+                    int positionOffset = declaration.GetVertexElements().First(e => e.VertexElementUsage == VertexElementUsage.Position).Offset;
                     Vector3[] positions = new Vector3[part.NumVertices];
                     part.VertexBuffer.GetData(part.VertexOffset * declaration.VertexStride + positionOffset,
                         positions, 0, part.NumVertices, declaration.VertexStride);
@@ -82,9 +75,6 @@ namespace BEPUphysics.DataStructures
         }
     }
 
-    /// <summary>
-    /// Triangles in their own frame, placed in the world by WorldTransform.
-    /// </summary>
     public class TransformableMeshData
     {
         public TransformableMeshData(Vector3[] vertices, int[] indices)
@@ -110,12 +100,10 @@ namespace BEPUphysics.MathExtensions
     {
         public AffineTransform(Vector3 scaling, Quaternion orientation, Vector3 translation)
         {
-            Matrix = Microsoft.Xna.Framework.Matrix.CreateScale(scaling) *
-                Microsoft.Xna.Framework.Matrix.CreateFromQuaternion(orientation) *
-                Microsoft.Xna.Framework.Matrix.CreateTranslation(translation);
+            Transform = Matrix.CreateScale(scaling) * Matrix.CreateFromQuaternion(orientation) * Matrix.CreateTranslation(translation);
         }
 
-        internal Matrix Matrix { get; private set; }
+        internal Matrix Transform { get; private set; }
     }
 }
 
@@ -144,7 +132,7 @@ namespace BEPUphysics.UpdateableSystems
         public bool IsEntityIntersectingVolume(Entity entity)
         {
             TransformableMeshData data = TriangleMesh.Data;
-            Matrix transform = data.WorldTransform.Matrix;
+            Matrix transform = data.WorldTransform.Transform;
             RigidBodyShape shape = entity.Shape;
             JQuaternion orientation = entity.Orientation.ToJitter();
             JVector position = entity.Position.ToJitter();

@@ -56,7 +56,10 @@ namespace BEPUphysics.Constraints.TwoEntity.Motors
                 return;
             }
             float stiffness = Servo.SpringSettings.StiffnessConstant * Space.TIME_STEP;
-            m_Servo.IsEnabled = Mode == MotorMode.Servomechanism;
+            if (m_Servo.IsEnabled != (Mode == MotorMode.Servomechanism))
+            {
+                m_Servo.IsEnabled = Mode == MotorMode.Servomechanism;
+            }
             m_Servo.TargetRelativeOrientation = Quaternion.Normalize(Servo.Goal).ToJitter();
             m_Servo.Softness = 1f / (Servo.SpringSettings.DampingConstant + stiffness);
             m_Servo.Bias = stiffness * m_Servo.Softness;
@@ -82,9 +85,6 @@ namespace BEPUphysics.Constraints.TwoEntity.Motors
         public SpringSettings SpringSettings { get; private set; }
     }
 
-    /// <summary>
-    /// Turns entity A relative to entity B.
-    /// </summary>
     public class AngularMotor : SolverUpdateable
     {
         public AngularMotor(Entity connectionA, Entity connectionB)

@@ -6,13 +6,11 @@ using Microsoft.Xna.Framework;
 namespace BEPUphysics.Entities.Prefabs
 {
     /// <summary>
-    /// A box centred on its position. Width, height and length run along local X, Y and Z.
+    /// A box centred on its position; width, height and length run along local X, Y and Z. Made
+    /// without a mass it is kinematic, as are spheres and cylinders.
     /// </summary>
     public class Box : Entity
     {
-        /// <summary>
-        /// Creates a kinematic box.
-        /// </summary>
         public Box(Vector3 position, float width, float height, float length)
             : this(position, width, height, length, 0)
         {
@@ -69,9 +67,6 @@ namespace BEPUphysics.Entities.Prefabs
 
     public class Sphere : Entity
     {
-        /// <summary>
-        /// Creates a kinematic sphere.
-        /// </summary>
         public Sphere(Vector3 position, float radius)
             : this(position, radius, 0)
         {
@@ -96,9 +91,6 @@ namespace BEPUphysics.Entities.Prefabs
     /// </summary>
     public class Cylinder : Entity
     {
-        /// <summary>
-        /// Creates a kinematic cylinder.
-        /// </summary>
         public Cylinder(Vector3 position, float height, float radius)
             : this(position, height, radius, 0)
         {

@@ -55,15 +55,13 @@ namespace BEPUphysics
         }
 
         /// <summary>
-        /// Runs as many whole steps of 1/60 s as the elapsed time covers, carrying the rest to the
-        /// next call. At most three steps run per call; time beyond that is dropped so that a slow
-        /// frame does not make the next one slower still.
+        /// Runs as many steps of 1/60 s as the elapsed time covers and carries the rest over; at
+        /// most three per call, dropping the time beyond so that a slow frame does not snowball.
         /// </summary>
         public void Update(float dt)
         {
             m_TimeRemainder += dt;
-            // The small tolerance keeps a frame of exactly 1/60 s from missing its step through
-            // rounding.
+            // The tolerance keeps a frame of 1/60 s from missing its step through rounding.
             for (int i = 0; i < MAX_STEPS_PER_UPDATE && m_TimeRemainder >= TIME_STEP * 0.99f; i++)
             {
                 Step();
@@ -87,11 +85,7 @@ namespace BEPUphysics
             bool hit = World.DynamicTree.RayCast(ray.Position.ToJitter(), ray.Direction.ToJitter(), maximumLength,
                 filter == null ? null : m_RayPreFilter, null, out IDynamicTreeProxy proxy, out JVector normal, out float lambda);
             m_RayFilter = null;
-            result = new RayCastResult();
-            if (hit)
-            {
-                result.HitData = new RayHit { Location = ray.Position + ray.Direction * lambda, Normal = normal.ToXna(), T = lambda };
-            }
+            result = new RayCastResult { HitData = new RayHit(ray, lambda, normal) };
             return hit;
         }
 
@@ -244,13 +238,9 @@ namespace BEPUphysics
                         ((Collidable)shapeB.RigidBody.Tag).ContactMaterial, out properties))
                 {
                     // Jitter2 keys an arbiter by the shape ids, lower first.
-                    if (shapeB.ShapeId < shapeA.ShapeId)
-                    {
-                        RigidBodyShape swap = shapeA;
-                        shapeA = shapeB;
-                        shapeB = swap;
-                    }
-                    m_World.GetOrCreateArbiter(shapeA.ShapeId, shapeB.ShapeId, shapeA.RigidBody, shapeB.RigidBody, out Arbiter arbiter);
+                    RigidBodyShape first = shapeA.ShapeId < shapeB.ShapeId ? shapeA : shapeB;
+                    RigidBodyShape second = first == shapeA ? shapeB : shapeA;
+                    m_World.GetOrCreateArbiter(first.ShapeId, second.ShapeId, first.RigidBody, second.RigidBody, out Arbiter arbiter);
                     arbiter.Handle.Data.Friction = Material.ToFriction(properties.StaticFriction, properties.KineticFriction);
                     arbiter.Handle.Data.Restitution = Material.ToRestitution(properties.Bounciness);
                 }
@@ -271,18 +261,12 @@ namespace BEPUphysics
         private float m_TimeRemainder;
     }
 
-    /// <summary>
-    /// Anything a Space can hold: entities, static meshes, joints and motors.
-    /// </summary>
     public interface ISpaceObject
     {
         internal void OnAdded(Space space);
         internal void OnRemoved(Space space);
     }
 
-    /// <summary>
-    /// Holds the space's gravity, applied to every entity affected by gravity.
-    /// </summary>
     public class ForceUpdater
     {
         internal ForceUpdater(World world)
@@ -316,9 +300,6 @@ namespace BEPUphysics
         internal int ThreadCount { get; private set; }
     }
 
-    /// <summary>
-    /// The result of Space.RayCast.
-    /// </summary>
     public struct RayCastResult
     {
         public RayHit HitData;
@@ -330,6 +311,13 @@ namespace BEPUphysics
     /// </summary>
     public struct RayHit
     {
+        internal RayHit(Ray ray, float lambda, JVector normal)
+        {
+            Location = ray.Position + ray.Direction * lambda;
+            Normal = normal.ToXna();
+            T = lambda;
+        }
+
         public Vector3 Location;
         public Vector3 Normal;
         public float T;
@@ -337,24 +325,9 @@ namespace BEPUphysics
 
     internal static class JitterConversions
     {
-        public static JVector ToJitter(this Vector3 v)
-        {
-            return new JVector(v.X, v.Y, v.Z);
-        }
-
-        public static Vector3 ToXna(this JVector v)
-        {
-            return new Vector3(v.X, v.Y, v.Z);
-        }
-
-        public static JQuaternion ToJitter(this Quaternion q)
-        {
-            return new JQuaternion(q.X, q.Y, q.Z, q.W);
-        }
-
-        public static Quaternion ToXna(this JQuaternion q)
-        {
-            return new Quaternion(q.X, q.Y, q.Z, q.W);
-        }
+        public static JVector ToJitter(this Vector3 v) => new JVector(v.X, v.Y, v.Z);
+        public static Vector3 ToXna(this JVector v) => new Vector3(v.X, v.Y, v.Z);
+        public static JQuaternion ToJitter(this Quaternion q) => new JQuaternion(q.X, q.Y, q.Z, q.W);
+        public static Quaternion ToXna(this JQuaternion q) => new Quaternion(q.X, q.Y, q.Z, q.W);
     }
 }
