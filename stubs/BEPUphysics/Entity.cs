@@ -119,6 +119,7 @@ namespace BEPUphysics.Entities
 
         public bool IsAffectedByGravity
         {
+            get { return m_IsAffectedByGravity; }
             set { m_IsAffectedByGravity = value; ApplySettings(); }
         }
 
