@@ -389,7 +389,35 @@ namespace PlaceholderContent
         }
 
         /// <summary>
-        /// A model: a unit box, except SimpleSphere (a unit-radius sphere), UnitQuad (a flat unit quad
+        /// The models drawn unscaled, as boxes (centre, size) of their part's physics box or of the
+        /// room of the level files that they dress; the other models are unit boxes that their
+        /// parts scale.
+        /// </summary>
+        static readonly Dictionary<string, Vector3[]> PartBoxes = new Dictionary<string, Vector3[]>
+        {
+            { "WineCrate", new[] { Vector3.Zero, new Vector3(0.6f, 0.6f, 0.46f) } },
+            { "SmallPlankA", new[] { Vector3.Zero, new Vector3(1, 1, 0.1f) } },
+            { "Cage1x1", new[] { Vector3.Zero, new Vector3(1, 1, 0.1f) } },
+            { "Cage2x2", new[] { Vector3.Zero, new Vector3(2, 2, 0.1f) } },
+            { "CageDoor", new[] { Vector3.Zero, new Vector3(2, 2, 0.1f) } },
+            { "Slick2x2", new[] { Vector3.Zero, new Vector3(2, 2, 0.1f) } },
+            { "FireExtMnt", new[] { Vector3.Zero, new Vector3(0.2f, 0.4f, 0.1f) } },
+            { "Desk", new[] { Vector3.Zero, new Vector3(1.5f, 1.5f, 3) } },
+            { "HangingPlatform", new[] { Vector3.Zero, new Vector3(4, 0.2f, 4) } },
+            { "ExplosivePack", new[] { Vector3.Zero, new Vector3(0.3f, 0.3f, 0.1f) } },
+            { "Rope", new[] { Vector3.Zero, new Vector3(0.05f, 1, 0.05f) } },
+            { "Test/Rock", new[] { Vector3.Zero, new Vector3(2, 2, 2) } },
+            { "Floor", new[] { Vector3.Zero, new Vector3(60, 1, 60) } },
+            { "Test/Terrain1", new[] { new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200) } },
+            { "Courtyard", new[] { new Vector3(0, -0.05f, 0), new Vector3(30, 0.1f, 30) } },
+            { "FloorSection1", new[] { new Vector3(0, -0.05f, 2), new Vector3(12, 0.1f, 16) } },
+            { "CeilingSection1", new[] { new Vector3(0, 0.05f, -1), new Vector3(12, 0.1f, 10) } },
+            { "WallSection1", new[] { new Vector3(0, 2, -0.1f), new Vector3(12, 4, 0.2f) } },
+            { "WallSection3", new[] { new Vector3(0, 2, -0.1f), new Vector3(12, 4, 0.2f) } },
+        };
+
+        /// <summary>
+        /// A model: a box (see PartBoxes), except SimpleSphere (a unit-radius sphere), UnitQuad (a flat unit quad
         /// facing +Y) and LauncherNew (boxes named Base, Fork and Spring, placed about the launcher's
         /// pivots). Bone 0 is the root; mesh i hangs from bone i + 1. Each mesh part has its own
         /// vertex buffer, index buffer and BasicEffect as shared resources.
@@ -419,7 +447,8 @@ namespace PlaceholderContent
                     meshes.Add(Box("Spring", new Vector3(0, 1.1f, -0.15f), new Vector3(0.25f, 0.25f, 0.5f)));
                     break;
                 default:
-                    meshes.Add(Box(name, Vector3.Zero, Vector3.One));
+                    Vector3[] box;
+                    meshes.Add(PartBoxes.TryGetValue(name, out box) ? Box(name, box[0], box[1]) : Box(name, Vector3.Zero, Vector3.One));
                     break;
             }
 
