@@ -389,9 +389,9 @@ namespace PlaceholderContent
         }
 
         /// <summary>
-        /// The models drawn unscaled, as boxes (centre, size) of their part's physics box or of the
-        /// room of the level files that they dress; the other models are unit boxes that their
-        /// parts scale.
+        /// The boxes (centre, size) of the models that are not unit boxes: a model drawn unscaled
+        /// takes its part's physics box or the room of the level files that it dresses; Rope is
+        /// scaled by its length and Test/Rock by its radius.
         /// </summary>
         static readonly Dictionary<string, Vector3[]> PartBoxes = new Dictionary<string, Vector3[]>
         {
