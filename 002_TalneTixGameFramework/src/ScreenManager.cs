@@ -177,7 +177,8 @@ namespace TalneTix.GameFramework
                 bool leaving = false;
                 for (int i = root.Children.Count - 1; i >= 0; i--)
                 {
-                    GameScreenComponent screen = root.Children[i].Find<GameScreenComponent>();
+                    GameObject child = root.Children[i];
+                    GameScreenComponent screen = child.Find<GameScreenComponent>();
                     if (screen == null || screen.TransitionState != ScreenTransitionState.Off)
                     {
                         continue;
@@ -185,7 +186,7 @@ namespace TalneTix.GameFramework
                     screen.Step(-GetStep(seconds, screen.TransitionOffTime));
                     if (screen.TransitionPosition <= 0)
                     {
-                        RemoveScreen(root.Children[i], screen);
+                        RemoveScreen(child, screen);
                     }
                     else
                     {
