@@ -1,5 +1,6 @@
 // Replacement for BEPUphysics v1 over Jitter2 2.13.0: only the types and members the game calls.
 using System.Collections.Generic;
+using System.Linq;
 using BEPUphysics.BroadPhaseSystems;
 using BEPUphysics.DataStructures;
 using BEPUphysics.Entities;
@@ -42,15 +43,7 @@ namespace BEPUphysics.DataStructures
                 {
                     int firstVertex = vertexList.Count;
                     VertexDeclaration declaration = part.VertexBuffer.VertexDeclaration;
-                    int positionOffset = 0;
-                    foreach (VertexElement element in declaration.GetVertexElements())
-                    {
-                        if (element.VertexElementUsage == VertexElementUsage.Position)
-                        {
-                            positionOffset = element.Offset;
-                            break;
-                        }
-                    }
+                    int positionOffset = declaration.GetVertexElements().First(e => e.VertexElementUsage == VertexElementUsage.Position).Offset;
                     Vector3[] positions = new Vector3[part.NumVertices];
                     part.VertexBuffer.GetData(part.VertexOffset * declaration.VertexStride + positionOffset,
                         positions, 0, part.NumVertices, declaration.VertexStride);
@@ -60,24 +53,20 @@ namespace BEPUphysics.DataStructures
                     }
 
                     // Part indices count from the part's first vertex.
-                    int indexCount = part.PrimitiveCount * 3;
+                    int[] partIndices = new int[part.PrimitiveCount * 3];
                     if (part.IndexBuffer.IndexElementSize == IndexElementSize.SixteenBits)
                     {
-                        ushort[] partIndices = new ushort[indexCount];
-                        part.IndexBuffer.GetData(part.StartIndex * 2, partIndices, 0, indexCount);
-                        foreach (ushort index in partIndices)
-                        {
-                            indexList.Add(firstVertex + index);
-                        }
+                        ushort[] shortIndices = new ushort[partIndices.Length];
+                        part.IndexBuffer.GetData(part.StartIndex * 2, shortIndices, 0, shortIndices.Length);
+                        shortIndices.CopyTo(partIndices, 0);
                     }
                     else
                     {
-                        int[] partIndices = new int[indexCount];
-                        part.IndexBuffer.GetData(part.StartIndex * 4, partIndices, 0, indexCount);
-                        foreach (int index in partIndices)
-                        {
-                            indexList.Add(firstVertex + index);
-                        }
+                        part.IndexBuffer.GetData(part.StartIndex * 4, partIndices, 0, partIndices.Length);
+                    }
+                    foreach (int index in partIndices)
+                    {
+                        indexList.Add(firstVertex + index);
                     }
                 }
             }
@@ -86,9 +75,6 @@ namespace BEPUphysics.DataStructures
         }
     }
 
-    /// <summary>
-    /// Triangles in their own frame, placed in the world by WorldTransform.
-    /// </summary>
     public class TransformableMeshData
     {
         public TransformableMeshData(Vector3[] vertices, int[] indices)
@@ -114,12 +100,10 @@ namespace BEPUphysics.MathExtensions
     {
         public AffineTransform(Vector3 scaling, Quaternion orientation, Vector3 translation)
         {
-            Matrix = Microsoft.Xna.Framework.Matrix.CreateScale(scaling) *
-                Microsoft.Xna.Framework.Matrix.CreateFromQuaternion(orientation) *
-                Microsoft.Xna.Framework.Matrix.CreateTranslation(translation);
+            Transform = Matrix.CreateScale(scaling) * Matrix.CreateFromQuaternion(orientation) * Matrix.CreateTranslation(translation);
         }
 
-        internal Matrix Matrix { get; private set; }
+        internal Matrix Transform { get; private set; }
     }
 }
 
@@ -148,7 +132,7 @@ namespace BEPUphysics.UpdateableSystems
         public bool IsEntityIntersectingVolume(Entity entity)
         {
             TransformableMeshData data = TriangleMesh.Data;
-            Matrix transform = data.WorldTransform.Matrix;
+            Matrix transform = data.WorldTransform.Transform;
             RigidBodyShape shape = entity.Shape;
             JQuaternion orientation = entity.Orientation.ToJitter();
             JVector position = entity.Position.ToJitter();

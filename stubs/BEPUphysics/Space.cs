@@ -55,15 +55,13 @@ namespace BEPUphysics
         }
 
         /// <summary>
-        /// Runs as many whole steps of 1/60 s as the elapsed time covers, carrying the rest to the
-        /// next call. At most three steps run per call; time beyond that is dropped so that a slow
-        /// frame does not make the next one slower still.
+        /// Runs as many steps of 1/60 s as the elapsed time covers and carries the rest over; at
+        /// most three per call, dropping the time beyond so that a slow frame does not snowball.
         /// </summary>
         public void Update(float dt)
         {
             m_TimeRemainder += dt;
-            // The small tolerance keeps a frame of exactly 1/60 s from missing its step through
-            // rounding.
+            // The tolerance keeps a frame of 1/60 s from missing its step through rounding.
             for (int i = 0; i < MAX_STEPS_PER_UPDATE && m_TimeRemainder >= TIME_STEP * 0.99f; i++)
             {
                 Step();
@@ -87,11 +85,7 @@ namespace BEPUphysics
             bool hit = World.DynamicTree.RayCast(ray.Position.ToJitter(), ray.Direction.ToJitter(), maximumLength,
                 filter == null ? null : m_RayPreFilter, null, out IDynamicTreeProxy proxy, out JVector normal, out float lambda);
             m_RayFilter = null;
-            result = new RayCastResult();
-            if (hit)
-            {
-                result.HitData = new RayHit { Location = ray.Position + ray.Direction * lambda, Normal = normal.ToXna(), T = lambda };
-            }
+            result = new RayCastResult { HitData = new RayHit(ray, lambda, normal) };
             return hit;
         }
 
@@ -110,12 +104,33 @@ namespace BEPUphysics
         internal void RemoveEntity(Entity entity)
         {
             m_Entities.Remove(entity);
-            m_PendingPairs.RemoveAll(p => p.Body1 == entity.Body || p.Body2 == entity.Body);
+            m_Pending.RemoveAll(p => p.Body1 == entity.Body || p.Body2 == entity.Body);
+        }
+
+        /// <summary>
+        /// Wakes a dynamic body now and once more after the next step, since an island that
+        /// reaches its sleep time in that step would otherwise fall asleep again at once.
+        /// </summary>
+        internal void Wake(RigidBody body)
+        {
+            if (body.MotionType == MotionType.Dynamic)
+            {
+                body.SetActivationState(true);
+                m_Waking.Add(body);
+            }
         }
 
         private void Step()
         {
             World.Step(TIME_STEP, ThreadManager.ThreadCount > 0);
+            foreach (RigidBody body in m_Waking)
+            {
+                if (body.IsValid)
+                {
+                    body.SetActivationState(true);
+                }
+            }
+            m_Waking.Clear();
             RaiseCollisionEvents();
 
             m_Updated.Clear();
@@ -130,35 +145,21 @@ namespace BEPUphysics
         }
 
         /// <summary>
-        /// Jitter2 reports a new pair while it steps; the pair is kept until a step has solved it
-        /// with a positive normal impulse, so the event carries the force of the real hit. A
+        /// Jitter2 reports a new pair while it steps. The pair waits until a step has solved it
+        /// with a positive normal impulse, so the event carries the force of the real hit; a
         /// predicted contact that never touches raises nothing.
         /// </summary>
         private void OnBeginCollide(Arbiter arbiter)
         {
-            if (!HasHandlers(arbiter.Body1) && !HasHandlers(arbiter.Body2))
+            if ((HasHandlers(arbiter.Body1) || HasHandlers(arbiter.Body2)) && !m_Pending.Exists(p => p.Arbiter == arbiter))
             {
-                return;
+                m_Pending.Add((arbiter, arbiter.Body1, arbiter.Body2));
             }
-            foreach (PendingPair pending in m_PendingPairs)
-            {
-                if (pending.Arbiter == arbiter)
-                {
-                    return;
-                }
-            }
-            m_PendingPairs.Add(new PendingPair { Arbiter = arbiter, Body1 = arbiter.Body1, Body2 = arbiter.Body2 });
         }
 
         private void OnEndCollide(Arbiter arbiter)
         {
-            for (int i = m_PendingPairs.Count - 1; i >= 0; i--)
-            {
-                if (m_PendingPairs[i].Arbiter == arbiter)
-                {
-                    m_PendingPairs.RemoveAt(i);
-                }
-            }
+            m_Pending.RemoveAll(p => p.Arbiter == arbiter);
         }
 
         private static bool HasHandlers(RigidBody body)
@@ -170,57 +171,41 @@ namespace BEPUphysics
         private void RaiseCollisionEvents()
         {
             m_Raising.Clear();
-            m_Raising.AddRange(m_PendingPairs);
-            foreach (PendingPair pending in m_Raising)
+            m_Raising.AddRange(m_Pending);
+            foreach ((Arbiter Arbiter, RigidBody Body1, RigidBody Body2) pending in m_Raising)
             {
-                // A handler may have removed an entity, and with it this pair.
-                if (!m_PendingPairs.Contains(pending))
-                {
-                    continue;
-                }
                 Arbiter arbiter = pending.Arbiter;
-                // Jitter2 pools arbiters, so one that now joins other bodies has ended.
-                if (arbiter.Handle.IsZero || arbiter.Body1 != pending.Body1 || arbiter.Body2 != pending.Body2)
+                // A handler may have removed an entity and with it the pair. Jitter2 pools
+                // arbiters, so one that now joins other bodies has ended.
+                if (!m_Pending.Contains(pending) || arbiter.Handle.IsZero || arbiter.Body1 != pending.Body1 || arbiter.Body2 != pending.Body2)
                 {
-                    m_PendingPairs.Remove(pending);
+                    m_Pending.Remove(pending);
                     continue;
                 }
 
-                CollidablePairHandler pair = new CollidablePairHandler();
+                // Bits 4 to 7 of the usage mask mark the contacts used in the last solve.
                 ref ContactData data = ref arbiter.Handle.Data;
-                uint solved = data.UsageMask >> 4;
-                AddContact(pair, data.Contact0.Impulse, solved & ContactData.MaskContact0);
-                AddContact(pair, data.Contact1.Impulse, solved & ContactData.MaskContact1);
-                AddContact(pair, data.Contact2.Impulse, solved & ContactData.MaskContact2);
-                AddContact(pair, data.Contact3.Impulse, solved & ContactData.MaskContact3);
+                float[] impulses = { data.Contact0.Impulse, data.Contact1.Impulse, data.Contact2.Impulse, data.Contact3.Impulse };
+                CollidablePairHandler pair = new CollidablePairHandler();
+                for (int i = 0; i < 4; i++)
+                {
+                    if ((data.UsageMask & (16u << i)) != 0)
+                    {
+                        pair.Contacts.Add(new ContactInformation { NormalForce = impulses[i] });
+                    }
+                }
+                pair.Contacts.Sort((x, y) => y.NormalForce.CompareTo(x.NormalForce));
                 if (pair.Contacts.Count == 0 || pair.Contacts[0].NormalForce <= 0)
                 {
                     continue;
                 }
 
-                m_PendingPairs.Remove(pending);
+                m_Pending.Remove(pending);
                 Collidable a = (Collidable)arbiter.Body1.Tag;
                 Collidable b = (Collidable)arbiter.Body2.Tag;
                 (a as EntityCollidable)?.Events.Raise((EntityCollidable)a, b, pair);
                 (b as EntityCollidable)?.Events.Raise((EntityCollidable)b, a, pair);
             }
-        }
-
-        /// <summary>
-        /// Keeps the contacts ordered by normal impulse, largest first.
-        /// </summary>
-        private static void AddContact(CollidablePairHandler pair, float impulse, uint solved)
-        {
-            if (solved == 0)
-            {
-                return;
-            }
-            int index = 0;
-            while (index < pair.Contacts.Count && pair.Contacts[index].NormalForce >= impulse)
-            {
-                index++;
-            }
-            pair.Contacts.Insert(index, new ContactInformation { NormalForce = impulse });
         }
 
         /// <summary>
@@ -253,13 +238,9 @@ namespace BEPUphysics
                         ((Collidable)shapeB.RigidBody.Tag).ContactMaterial, out properties))
                 {
                     // Jitter2 keys an arbiter by the shape ids, lower first.
-                    if (shapeB.ShapeId < shapeA.ShapeId)
-                    {
-                        RigidBodyShape swap = shapeA;
-                        shapeA = shapeB;
-                        shapeB = swap;
-                    }
-                    m_World.GetOrCreateArbiter(shapeA.ShapeId, shapeB.ShapeId, shapeA.RigidBody, shapeB.RigidBody, out Arbiter arbiter);
+                    RigidBodyShape first = shapeA.ShapeId < shapeB.ShapeId ? shapeA : shapeB;
+                    RigidBodyShape second = first == shapeA ? shapeB : shapeA;
+                    m_World.GetOrCreateArbiter(first.ShapeId, second.ShapeId, first.RigidBody, second.RigidBody, out Arbiter arbiter);
                     arbiter.Handle.Data.Friction = Material.ToFriction(properties.StaticFriction, properties.KineticFriction);
                     arbiter.Handle.Data.Restitution = Material.ToRestitution(properties.Bounciness);
                 }
@@ -270,34 +251,22 @@ namespace BEPUphysics
             private readonly TriangleEdgeCollisionFilter m_EdgeFilter = new TriangleEdgeCollisionFilter();
         }
 
-        private sealed class PendingPair
-        {
-            public Arbiter Arbiter;
-            public RigidBody Body1;
-            public RigidBody Body2;
-        }
-
         private readonly List<Entity> m_Entities = new List<Entity>();
         private readonly List<Entity> m_Updated = new List<Entity>();
-        private readonly List<PendingPair> m_PendingPairs = new List<PendingPair>();
-        private readonly List<PendingPair> m_Raising = new List<PendingPair>();
+        private readonly List<(Arbiter Arbiter, RigidBody Body1, RigidBody Body2)> m_Pending = new List<(Arbiter, RigidBody, RigidBody)>();
+        private readonly List<(Arbiter Arbiter, RigidBody Body1, RigidBody Body2)> m_Raising = new List<(Arbiter, RigidBody, RigidBody)>();
+        private readonly List<RigidBody> m_Waking = new List<RigidBody>();
         private readonly DynamicTree.RayCastFilterPre m_RayPreFilter;
         private Func<BroadPhaseEntry, bool> m_RayFilter;
         private float m_TimeRemainder;
     }
 
-    /// <summary>
-    /// Anything a Space can hold: entities, static meshes, joints and motors.
-    /// </summary>
     public interface ISpaceObject
     {
         internal void OnAdded(Space space);
         internal void OnRemoved(Space space);
     }
 
-    /// <summary>
-    /// Holds the space's gravity, applied to every entity affected by gravity.
-    /// </summary>
     public class ForceUpdater
     {
         internal ForceUpdater(World world)
@@ -331,9 +300,6 @@ namespace BEPUphysics
         internal int ThreadCount { get; private set; }
     }
 
-    /// <summary>
-    /// The result of Space.RayCast.
-    /// </summary>
     public struct RayCastResult
     {
         public RayHit HitData;
@@ -345,6 +311,13 @@ namespace BEPUphysics
     /// </summary>
     public struct RayHit
     {
+        internal RayHit(Ray ray, float lambda, JVector normal)
+        {
+            Location = ray.Position + ray.Direction * lambda;
+            Normal = normal.ToXna();
+            T = lambda;
+        }
+
         public Vector3 Location;
         public Vector3 Normal;
         public float T;
@@ -352,24 +325,9 @@ namespace BEPUphysics
 
     internal static class JitterConversions
     {
-        public static JVector ToJitter(this Vector3 v)
-        {
-            return new JVector(v.X, v.Y, v.Z);
-        }
-
-        public static Vector3 ToXna(this JVector v)
-        {
-            return new Vector3(v.X, v.Y, v.Z);
-        }
-
-        public static JQuaternion ToJitter(this Quaternion q)
-        {
-            return new JQuaternion(q.X, q.Y, q.Z, q.W);
-        }
-
-        public static Quaternion ToXna(this JQuaternion q)
-        {
-            return new Quaternion(q.X, q.Y, q.Z, q.W);
-        }
+        public static JVector ToJitter(this Vector3 v) => new JVector(v.X, v.Y, v.Z);
+        public static Vector3 ToXna(this JVector v) => new Vector3(v.X, v.Y, v.Z);
+        public static JQuaternion ToJitter(this Quaternion q) => new JQuaternion(q.X, q.Y, q.Z, q.W);
+        public static Quaternion ToXna(this JQuaternion q) => new Quaternion(q.X, q.Y, q.Z, q.W);
     }
 }
