@@ -74,8 +74,7 @@ namespace Demolition
 
             RefreshLevelMenu();
 
-            var fade = new FadeLayer(this);
-            m_Screen.OnTransitionChanged = fade.OnTransitionChanged;
+            m_Screen.OnTransitionChanged = screenManager.FadeLayer.OnTransitionChanged;
         }
 
         void OnUpdate(GameTime gameTime)
@@ -174,10 +173,10 @@ namespace Demolition
                 
                 m_MenuText.Component.TextBuilder.Append(m_LevelManager.Levels[l].Title);
 
-                // int.MinValue marks a level with no recorded profit, so no "Top Profit" is shown;
+                // 0 marks a level with no recorded score, so no "Top Profit" is shown;
                 // for a score of 12345 the row reads "Top Profit: $12,345". HighScores has one
                 // entry per level.
-                if (m_LevelManager.HighScores[l] != int.MinValue)
+                if (m_LevelManager.HighScores[l] != 0)
                     m_MenuText.Component.TextBuilder.Append("          Top Profit: $" + m_LevelManager.HighScores[l].ToString("n0"));
 
                 m_MenuText.Component.TextBuilder.Append("\n");
