@@ -1,0 +1,111 @@
+using System;
+using System.Linq;
+using Microsoft.Xna.Framework.Input;
+using TalneTix.GameFramework;
+using Xunit;
+
+namespace Demolition.Tests
+{
+    /// <summary>
+    /// The screens that no menu leads to, each constructed on the real game and run for some
+    /// frames. Each test ends back at a title screen.
+    /// </summary>
+    public class RoutelessScreenTests
+    {
+        [Fact]
+        public void StageSelectDownMovesTheMarkerAndEnterDescribesThatLevel()
+        {
+            GameHost.Instance.Run(game => game.Root.Find<LevelManagerComponent>().SetCurrentLevel(0));
+            GameObject select = Show(manager => new StageSelectScreen(manager));
+            TextComponent menu = Child(select, "MenuText").Find<TextComponent>();
+
+            GameHost.Instance.Press(Keys.Down);
+            string[] rows = menu.TextBuilder.ToString().Split('\n');
+            Assert.False(rows[0].StartsWith(">"));
+            Assert.StartsWith(">", rows[1]);
+            GameLevel level = GameHost.Instance.Run(game => game.Root.Find<LevelManagerComponent>().CurrentLevel);
+            Assert.Equal(1, level.Index);
+
+            GameHost.Instance.Press(Keys.Enter);
+            GameObject popup = GameHost.Instance.Run(game => game.ScreenManager.Popups.Children.Single());
+            Assert.IsType<StageDescriptionPopup>(popup);
+            Assert.Equal(level.Title, Child(popup, "TitleText").Find<TextComponent>().TextBuilder.ToString());
+
+            GameHost.Instance.Press(Keys.Escape);
+            Assert.Empty(GameHost.Instance.Run(game => game.ScreenManager.Popups.Children.ToList()));
+            GameHost.Instance.Press(Keys.Escape);
+            Assert.IsType<TitleScreen>(GameHost.Instance.Run(game => game.ScreenManager.Screens.Children.Last()));
+        }
+
+        [Fact]
+        public void SpaceAddsAHundredInstancesToTheThousand()
+        {
+            GameObject screen = Show(manager => new InstancingTestScreen(manager));
+            TextComponent count = screen.Find<TextComponent>();
+            Assert.Equal("1000", count.TextBuilder.ToString());
+
+            GameHost.Instance.Press(Keys.Space);
+            Assert.Equal("1100", count.TextBuilder.ToString());
+            Assert.Equal(1100, GameHost.Instance.Run(game =>
+                Child(screen, "3dSceneRoot").Children.Count(child => child.Find<InstancedModelComponent>() != null)));
+
+            Show(manager => new TitleScreen(manager));
+        }
+
+        [Fact]
+        public void DroppedBodiesFallUntilPPausesThePhysics()
+        {
+            GameObject sceneRoot = Child(Show(manager => new MassivePhysicsScreen(manager)), "3dSceneRoot");
+            GameHost.Instance.Frames(40);
+            float[] before = Heights(sceneRoot);
+            GameHost.Instance.Frames(20);
+            float[] after = Heights(sceneRoot);
+            Assert.True(after.Length > before.Length);
+            Assert.All(before.Zip(after), pair => Assert.True(pair.Second < pair.First));
+
+            GameHost.Instance.Press(Keys.P);
+            float[] paused = Heights(sceneRoot);
+            GameHost.Instance.Frames(20);
+            Assert.Equal(paused, Heights(sceneRoot));
+
+            Show(manager => new TitleScreen(manager));
+        }
+
+        /// <summary>
+        /// Takes every popup off and transitions to the new screen until it is fully on.
+        /// </summary>
+        private static GameObject Show(Func<ScreenManager, GameObject> newScreen)
+        {
+            GameObject screen = GameHost.Instance.Run(game =>
+            {
+                foreach (GameObject popup in game.ScreenManager.Popups.Children.ToList())
+                {
+                    popup.Remove();
+                }
+                GameObject created = newScreen(game.ScreenManager);
+                game.ScreenManager.TransitionTo(created);
+                return created;
+            });
+            for (int i = 0; i < 300 && GameHost.Instance.Run(game => screen.Find<GameScreenComponent>().TransitionPosition) < 1; i++)
+            {
+                GameHost.Instance.Frames(1);
+            }
+            return screen;
+        }
+
+        private static GameObject Child(GameObject parent, string name)
+        {
+            return parent.Children.First(child => child.Name == name);
+        }
+
+        /// <summary>
+        /// The heights of the dropped barrels and rocks, in the order they were added.
+        /// </summary>
+        private static float[] Heights(GameObject sceneRoot)
+        {
+            return GameHost.Instance.Run(game => sceneRoot.Children
+                .Where(child => child.Find<InstancedModelComponent>() != null)
+                .Select(child => child.Find<EntityComponent>().Entity.Position.Y).ToArray());
+        }
+    }
+}
