@@ -60,7 +60,7 @@ namespace Demolition
             text.Component.Size = 0.100f;
             text.Component.Font = GetContentManager().Load<SpriteFont>(
                   "GameFrameworkContent/Fonts/DebugFont");
-            text.Component.Color = Color.Black;
+            text.Component.Color = Color.White;
             text.Component.TextBuilder.Append("Demolition");
 
             var subTitleText = new ComponentWrapper<TextComponent>("SubTitleText", this);
@@ -69,13 +69,12 @@ namespace Demolition
             subTitleText.Component.Size = 0.03f;
             subTitleText.Component.Font = GetContentManager().Load<SpriteFont>(
                   "GameFrameworkContent/Fonts/DebugFont");
-            subTitleText.Component.Color = Color.Black;
+            subTitleText.Component.Color = Color.White;
             subTitleText.Component.TextBuilder.Append("Ghetto Prototype: Stage Select");
 
             RefreshLevelMenu();
 
-            var fade = new FadeLayer(this);
-            m_Screen.OnTransitionChanged = fade.OnTransitionChanged;
+            m_Screen.OnTransitionChanged = screenManager.FadeLayer.OnTransitionChanged;
         }
 
         void OnUpdate(GameTime gameTime)
@@ -151,7 +150,7 @@ namespace Demolition
             if (m_MenuText == null)
             {
                 m_MenuText = new ComponentWrapper<TextComponent>("MenuText", this);
-                m_MenuText.Component.Color = Color.Black;
+                m_MenuText.Component.Color = Color.White;
                 m_MenuText.Component.Font = GetContentManager().Load<SpriteFont>(
                       "GameFrameworkContent/Fonts/DebugFont");
                 m_MenuText.Component.HorizontalAlignment = TextHorizontalAlignment.Left;
@@ -174,10 +173,10 @@ namespace Demolition
                 
                 m_MenuText.Component.TextBuilder.Append(m_LevelManager.Levels[l].Title);
 
-                // int.MinValue marks a level with no recorded profit, so no "Top Profit" is shown;
+                // 0 marks a level with no recorded score, so no "Top Profit" is shown;
                 // for a score of 12345 the row reads "Top Profit: $12,345". HighScores has one
                 // entry per level.
-                if (m_LevelManager.HighScores[l] != int.MinValue)
+                if (m_LevelManager.HighScores[l] != 0)
                     m_MenuText.Component.TextBuilder.Append("          Top Profit: $" + m_LevelManager.HighScores[l].ToString("n0"));
 
                 m_MenuText.Component.TextBuilder.Append("\n");
