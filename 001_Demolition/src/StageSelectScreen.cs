@@ -60,7 +60,7 @@ namespace Demolition
             text.Component.Size = 0.100f;
             text.Component.Font = GetContentManager().Load<SpriteFont>(
                   "GameFrameworkContent/Fonts/DebugFont");
-            text.Component.Color = Color.White;
+            text.Component.Color = Color.Black;
             text.Component.TextBuilder.Append("Demolition");
 
             var subTitleText = new ComponentWrapper<TextComponent>("SubTitleText", this);
@@ -69,7 +69,7 @@ namespace Demolition
             subTitleText.Component.Size = 0.03f;
             subTitleText.Component.Font = GetContentManager().Load<SpriteFont>(
                   "GameFrameworkContent/Fonts/DebugFont");
-            subTitleText.Component.Color = Color.White;
+            subTitleText.Component.Color = Color.Black;
             subTitleText.Component.TextBuilder.Append("Ghetto Prototype: Stage Select");
 
             RefreshLevelMenu();
@@ -150,7 +150,7 @@ namespace Demolition
             if (m_MenuText == null)
             {
                 m_MenuText = new ComponentWrapper<TextComponent>("MenuText", this);
-                m_MenuText.Component.Color = Color.White;
+                m_MenuText.Component.Color = Color.Black;
                 m_MenuText.Component.Font = GetContentManager().Load<SpriteFont>(
                       "GameFrameworkContent/Fonts/DebugFont");
                 m_MenuText.Component.HorizontalAlignment = TextHorizontalAlignment.Left;
