@@ -44,7 +44,6 @@ namespace Demolition
             m_Text = new TextComponent( 20 );
             m_Text.Font = GetContentManager().Load<SpriteFont>("Content/Fonts/LargeFont");
             m_Text.TextBuilder.Append("Test");
-            m_Text.SetNaturalSize(Game.GraphicsDevice);
             m_Text.Size /= 2;
             m_Text.Position = new Vector2( 0.05f, 0.9f );
             AddComponent( m_Text );
