@@ -107,7 +107,7 @@ namespace TalneTix.GameFramework
 
         protected override void Draw(GameTime gameTime)
         {
-            GraphicsDevice.Clear(Color.Black);
+            GraphicsDevice.Clear(Color.CornflowerBlue);
             RenderManager.Draw(gameTime);
             ScreenManager.Draw(gameTime);
             base.Draw(gameTime);

@@ -22,6 +22,8 @@ namespace TalneTix.GameFramework
         public TextComponent(int capacity)
         {
             TextBuilder = new StringBuilder(capacity);
+            // A tenth of the screen's height until a size is set.
+            Size = 0.1f;
             Alpha = 1;
             Color = Color.White;
         }
