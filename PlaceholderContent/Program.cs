@@ -105,12 +105,14 @@ namespace PlaceholderContent
         /// <summary>
         /// A plain texture: the 1-pixel ones black or white, the button icons coloured discs, every
         /// other one 64x64 of a light colour of its own (from its name) so screens can be told apart.
+        /// Smoke is a faint disc and the lives selection a ring, so that what lies behind them shows.
         /// </summary>
         static byte[] Texture(string name)
         {
             uint colour;
             int size = 64;
-            bool disc = name.StartsWith("Button");
+            bool disc = name.StartsWith("Button") || name == "Smoke" || name == "LivesIconSelection";
+            bool ring = name == "LivesIconSelection";
             switch (name)
             {
                 case "1PixelBlack": colour = 0xFF000000; size = 1; break;
@@ -125,14 +127,15 @@ namespace PlaceholderContent
                     {
                         hash = (hash ^ c) * 16777619;
                     }
-                    colour = 0xFF000000 | (0xA0A0A0 + (hash & 0x5F5F5F));
+                    colour = (name == "Smoke" ? 0x50000000u : 0xFF000000) | (0xA0A0A0 + (hash & 0x5F5F5F));
                     break;
             }
             var rgba = new byte[size * size * 4];
             for (int i = 0; i < size * size; ++i)
             {
                 float x = i % size - size / 2 + 0.5f, y = i / size - size / 2 + 0.5f;
-                if (!disc || x * x + y * y <= size * size / 4)
+                float squared = x * x + y * y;
+                if (!disc || (squared <= size * size / 4 && (!ring || squared >= size * size * 9 / 64)))
                 {
                     BitConverter.TryWriteBytes(rgba.AsSpan(i * 4), colour);
                 }

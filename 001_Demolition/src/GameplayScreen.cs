@@ -63,6 +63,8 @@ namespace Demolition
             m_GameState.NewGame();
             m_GameState.Score = 0;
             m_GameState.Lives.AddRange(m_Level.Lives);
+            // The score icons and smoke of the last play are gone.
+            Nearest<ParticleBankComponent>().Clear();
 
             m_BuildingRoot = new GameObject("BuildingRoot", this);
             m_SceneryRoot = new GameObject("SceneryRoot", this);

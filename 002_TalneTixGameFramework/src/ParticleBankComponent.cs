@@ -26,6 +26,17 @@ namespace TalneTix.GameFramework
             m_Effects[effectName] = new ParticleEffect(system, particleCount);
         }
 
+        /// <summary>
+        /// Removes the particles of every effect.
+        /// </summary>
+        public void Clear()
+        {
+            foreach (ParticleEffect effect in m_Effects.Values)
+            {
+                effect.Clear();
+            }
+        }
+
         private Dictionary<string, ParticleEffect> m_Effects = new Dictionary<string, ParticleEffect>();
     }
 
@@ -46,6 +57,11 @@ namespace TalneTix.GameFramework
             {
                 m_System.AddParticle(position, Vector3.Zero);
             }
+        }
+
+        internal void Clear()
+        {
+            m_System.Clear();
         }
 
         private int m_ParticleCount;

@@ -21,6 +21,14 @@ namespace TalneTix.Particle3DSample
         protected abstract void InitializeSettings(ParticleSettings settings);
 
         /// <summary>
+        /// Removes every particle.
+        /// </summary>
+        public void Clear()
+        {
+            m_Count = 0;
+        }
+
+        /// <summary>
         /// Emits a particle at position that moves with velocity plus a random velocity of the
         /// settings. With MaxParticles alive, the oldest one gives way.
         /// </summary>

@@ -177,6 +177,7 @@ namespace BEPUphysics.Entities
         {
             if (m_Body != null)
             {
+                m_Space.Wake(m_Body);
                 m_Body.ApplyImpulse(impulse.ToJitter(), location.ToJitter(), true);
             }
         }
