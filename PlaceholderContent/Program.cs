@@ -407,7 +407,7 @@ namespace PlaceholderContent
             { "FireExtMnt", new[] { Vector3.Zero, new Vector3(0.2f, 0.4f, 0.1f) } },
             { "Desk", new[] { Vector3.Zero, new Vector3(1.5f, 1.5f, 3) } },
             { "HangingPlatform", new[] { Vector3.Zero, new Vector3(4, 0.2f, 4) } },
-            { "ExplosivePack", new[] { Vector3.Zero, new Vector3(0.3f, 0.3f, 0.1f) } },
+            { "ExplosivePack", new[] { Vector3.Zero, new Vector3(0.3f, 0.35f, 0.15f) } },
             { "Rope", new[] { Vector3.Zero, new Vector3(0.05f, 1, 0.05f) } },
             { "Test/Rock", new[] { Vector3.Zero, new Vector3(2, 2, 2) } },
             { "Floor", new[] { Vector3.Zero, new Vector3(60, 1, 60) } },

@@ -12,9 +12,9 @@ namespace Demolition
     public class HumanProjectile : GameObject
     {
         /// <summary>
-        /// The placeholder pack is a unit box: it is shrunk and set on the torso's front.
+        /// The pack sits on the torso's front.
         /// </summary>
-        private static readonly Matrix PACK_ON_BODY = Matrix.CreateScale(0.3f, 0.35f, 0.15f) * Matrix.CreateTranslation(0, 0, -0.2f);
+        private static readonly Matrix PACK_ON_BODY = Matrix.CreateTranslation(0, 0, -0.2f);
 
         public HumanProjectile(GameObject parent)
             : base("HumanProjectile", parent)
