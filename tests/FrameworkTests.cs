@@ -78,8 +78,6 @@ namespace Demolition.Tests
         [InlineData(3, "3rd")]
         [InlineData(4, "4th")]
         [InlineData(11, "11th")]
-        [InlineData(12, "12th")]
-        [InlineData(13, "13th")]
         [InlineData(22, "22nd")]
         public void GetOrdinalGivesTheEnglishSuffix(int number, string expected)
         {

@@ -132,20 +132,15 @@ namespace BEPUphysics.Entities
         }
 
         /// <summary>
-        /// False while asleep or outside a space. Setting it wakes or sleeps the body.
+        /// Setting it true wakes the body.
         /// </summary>
         public bool IsActive
         {
-            get { return m_Body != null && m_Body.IsActive; }
             set
             {
                 if (m_Body != null && value)
                 {
                     m_Space.Wake(m_Body);
-                }
-                else if (m_Body != null)
-                {
-                    m_Body.SetActivationState(false);
                 }
             }
         }

@@ -12,10 +12,6 @@ namespace BEPUphysics.Constraints.TwoEntity.Motors
     public enum MotorMode
     {
         /// <summary>
-        /// Not driven: the motor does nothing until it is switched to Servomechanism.
-        /// </summary>
-        VelocityMotor,
-        /// <summary>
         /// Driven toward Servo.Goal by a spring.
         /// </summary>
         Servomechanism
@@ -56,10 +52,6 @@ namespace BEPUphysics.Constraints.TwoEntity.Motors
                 return;
             }
             float stiffness = Servo.SpringSettings.StiffnessConstant * Space.TIME_STEP;
-            if (m_Servo.IsEnabled != (Mode == MotorMode.Servomechanism))
-            {
-                m_Servo.IsEnabled = Mode == MotorMode.Servomechanism;
-            }
             m_Servo.TargetRelativeOrientation = Quaternion.Normalize(Servo.Goal).ToJitter();
             m_Servo.Softness = 1f / (Servo.SpringSettings.DampingConstant + stiffness);
             m_Servo.Bias = stiffness * m_Servo.Softness;

@@ -91,11 +91,6 @@ namespace BEPUphysics.Entities.Prefabs
     /// </summary>
     public class Cylinder : Entity
     {
-        public Cylinder(Vector3 position, float height, float radius)
-            : this(position, height, radius, 0)
-        {
-        }
-
         public Cylinder(Vector3 position, float height, float radius, float mass)
             : base(position, mass)
         {

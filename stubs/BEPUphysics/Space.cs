@@ -70,11 +70,6 @@ namespace BEPUphysics
             m_TimeRemainder = Math.Min(m_TimeRemainder, TIME_STEP);
         }
 
-        public bool RayCast(Ray ray, float maximumLength, out RayCastResult result)
-        {
-            return RayCast(ray, maximumLength, null, out result);
-        }
-
         /// <summary>
         /// Finds the nearest hit along the ray within maximumLength (in units of the ray's
         /// direction) among the entries the filter accepts.
