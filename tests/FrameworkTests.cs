@@ -159,7 +159,7 @@ namespace Demolition.Tests
             return state;
         }
 
-        private static void ClearSave()
+        internal static void ClearSave()
         {
             foreach (string file in Directory.GetFiles(GameHost.Instance.SaveFolder, "SaveData.txt", SearchOption.AllDirectories))
             {

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using BEPUphysics.Entities;
 using BEPUphysics.Entities.Prefabs;
@@ -11,8 +12,8 @@ namespace Demolition.Tests
 {
     /// <summary>
     /// The parts, the explosion, the game state and the gameplay screen, through the real game.
-    /// Parts are tried in a bare room without gravity; rooms are played from level 0, the first
-    /// floor's Archives (two wine crates under a plank).
+    /// Parts are tried in a bare room without gravity; rooms are played from their level files,
+    /// mostly level 0, the first floor's Archives (two wine crates under a plank).
     /// </summary>
     public class GameplayTests
     {
@@ -102,8 +103,13 @@ namespace Demolition.Tests
         }
 
         [Fact]
-        public void ClearedRoomEndsInThePopupWithTheSpareLivesBonus()
+        public void ClearedRoomEndsInThePopupWithTheSpareLivesBonusAndNextUnlocksAndSavesTheNextRoom()
         {
+            GameHost.Instance.Run(game =>
+            {
+                game.Root.Find<GameStateComponent>().HighestUnlockedLevelIndex = 0;
+                game.StorageManager.SelectDeviceThenCall(() => { });
+            });
             Start();
             GameHost.Instance.Frames(1, Keys.Space);
             GameHost.Instance.Frames(600);
@@ -117,6 +123,39 @@ namespace Demolition.Tests
                 Assert.Equal(0, state.CratesRemaining);
                 Assert.Empty(state.Lives);
                 Assert.True(state.Score >= 2 * 50 + 2 * 200);
+            });
+
+            GameHost.Instance.Press(Keys.Enter);
+            string[] saved = File.ReadAllLines(Directory.GetFiles(GameHost.Instance.SaveFolder, "SaveData.txt", SearchOption.AllDirectories).Single());
+            FrameworkTests.ClearSave();
+            GameHost.Instance.Run(game =>
+            {
+                Assert.Equal(1, game.Root.Find<LevelManagerComponent>().CurrentLevel.Index);
+                Assert.Equal(1, game.Root.Find<GameStateComponent>().HighestUnlockedLevelIndex);
+                Assert.Equal("1", saved[2]);
+                game.Root.Find<GameStateComponent>().HighestUnlockedLevelIndex = 0;
+            });
+        }
+
+        [Fact]
+        public void SpentHumansPackNoLongerFiresOnceTheNextLifeIsLoaded()
+        {
+            GameObject screen = Start(true, "Corner Office");
+            HumanLauncher launcher = screen.Children.OfType<HumanLauncher>().Single();
+            // Aimed away from the crates, so that the room is not cleared.
+            GameHost.Instance.Frames(60, Keys.A);
+            GameHost.Instance.Frames(1, Keys.Space);
+            for (int i = 0; i < 40 && !GameHost.Instance.Run(game => launcher.IsLoaded); i++)
+            {
+                GameHost.Instance.Frames(30);
+            }
+
+            GameHost.Instance.Press(Keys.LeftAlt);
+            GameHost.Instance.Run(game =>
+            {
+                Assert.True(launcher.IsLoaded);
+                Assert.Equal(EquipmentType.Explosive, game.Root.Find<GameStateComponent>().ActiveProjectileEquipment);
+                Assert.False(game.Root.Find<GameStateComponent>().ActiveEquipmentUsed);
             });
         }
 
@@ -139,10 +178,10 @@ namespace Demolition.Tests
         }
 
         /// <summary>
-        /// Takes every screen and popup out and plays level 0, by default until its screen is
-        /// fully on and takes input.
+        /// Takes every screen and popup out and plays the level of the title, by default level 0,
+        /// until its screen is fully on and takes input.
         /// </summary>
-        private static GameObject Start(bool fullyOn = true)
+        private static GameObject Start(bool fullyOn = true, string title = "Archives")
         {
             GameObject screen = GameHost.Instance.Run(game =>
             {
@@ -151,7 +190,8 @@ namespace Demolition.Tests
                     other.Remove();
                 }
                 game.PrimaryPlayer = PlayerIndex.One;
-                game.Root.Find<LevelManagerComponent>().SetCurrentLevel(0);
+                LevelManagerComponent levels = game.Root.Find<LevelManagerComponent>();
+                levels.SetCurrentLevel(levels.Levels.FindIndex(level => level.Title == title));
                 GameObject created = new GameplayScreen(game.ScreenManager);
                 game.ScreenManager.TransitionTo(created);
                 return created;

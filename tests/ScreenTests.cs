@@ -50,15 +50,27 @@ namespace Demolition.Tests
         }
 
         [Fact]
-        public void EnterAtTheTitleShowsTheMenu()
+        public void EnterAtTheTitleShowsTheMenuAndAppliesTheSavedOptions()
         {
+            GameHost.Instance.Run(game =>
+            {
+                GameStateComponent state = game.Root.Find<GameStateComponent>();
+                state.SoundMasterVolume = .7f;
+                state.UseAvatar = true;
+                game.StorageManager.SelectDeviceThenCall(state.SaveData);
+                game.Root.Find<SoundBankComponent>().MasterVolume = 1;
+            });
             GameObject title = Start(manager => new TitleScreen(manager), false);
             TextComponent start = MenuItems(title, 0)[0].Find<TextComponent>();
             Assert.Equal(0, start.Alpha);
 
             GameHost.Instance.Press(Keys.Enter);
+            FrameworkTests.ClearSave();
             Assert.Equal(1, start.Alpha);
             Assert.Equal(PlayerIndex.One, GameHost.Instance.Run(game => game.PrimaryPlayer));
+            Assert.Equal(.7f, GameHost.Instance.Run(game => game.Root.Find<SoundBankComponent>().MasterVolume));
+            Assert.Equal(new[] { "Use Xbox Avatar: Yes", "Sound Volume: 70%" },
+                MenuItems(title, 1).Select(item => item.Find<TextComponent>().TextBuilder.ToString()));
         }
 
         [Fact]

@@ -147,7 +147,11 @@ namespace Demolition
                 m_Launched = false;
                 if (m_GameState.CratesRemaining > 0 && m_GameState.Lives.Count > 0)
                 {
-                    // The spent human stays in the room.
+                    // The spent human stays in the room, but its unused pack can no longer fire.
+                    foreach (ExplosivePack pack in m_Projectile.Children.OfType<ExplosivePack>().ToList())
+                    {
+                        pack.Remove();
+                    }
                     LoadProjectile();
                 }
                 else

@@ -286,8 +286,8 @@ namespace Demolition
         }
 
         /// <summary>
-        /// Continues within a floor. At the end of a floor, or after the last level, it unlocks
-        /// what comes next and goes back to level select.
+        /// Unlocks what comes next and continues within a floor. At the end of a floor, or after
+        /// the last level, it goes back to level select.
         /// </summary>
         private void GoToNextLevelOrReturn()
         {
@@ -300,22 +300,22 @@ namespace Demolition
                 nextLevel = m_LevelManager.Levels[nextLevelIndex];
             }
 
+            if (nextLevel != null)
+            {
+                // Unlock the next level and relevant floor
+                if (nextLevel.Index > m_GameState.HighestUnlockedLevelIndex)
+                {
+                    m_GameState.HighestUnlockedLevelIndex = nextLevel.Index;
+                }
+                if (nextLevel.Floor > m_GameState.HighestUnlockedFloor)
+                {
+                    m_GameState.HighestUnlockedFloor = nextLevel.Floor;
+                }
+            }
+
             // If there is no (valid) next level or we're moving to a different floor, go back to the level select
             if (nextLevel == null || nextLevel.Floor != currentFloor)
             {
-                if (nextLevel != null)
-                {
-                    // Unlock the next level and relevant floor
-                    if (nextLevel.Index > m_GameState.HighestUnlockedLevelIndex)
-                    {
-                        m_GameState.HighestUnlockedLevelIndex = nextLevel.Index;
-                    }
-                    if (nextLevel.Floor > m_GameState.HighestUnlockedFloor)
-                    {
-                        m_GameState.HighestUnlockedFloor = nextLevel.Floor;
-                    }
-                }
-
                 // Save the game state for future runs
                 m_GameState.SaveData();
                 GoToStageSelect();

@@ -18,6 +18,8 @@ namespace Demolition
 
         private ListMenu m_MainMenu;
         private ListMenu m_OptionsMenu;
+        private SimpleBoolMenuItem m_AvatarItem;
+        private SimpleFloatMenuItem m_VolumeItem;
         private PromptPopup m_ExitPopup;
 
         private GameStateComponent m_GameState;
@@ -138,6 +140,7 @@ namespace Demolition
             boolItem.TrueLabel = "Yes";
             boolItem.FalseLabel = "No";
             boolItem.Value = m_GameState.UseAvatar;
+            m_AvatarItem = boolItem;
             // Changes go straight into the game state and are written to storage when exit is
             // confirmed.
             boolItem.OnChanged += (value) =>
@@ -149,6 +152,7 @@ namespace Demolition
             floatItem.Font = buttonFont;
             floatItem.FontSize = buttonFontSize;
             floatItem.Value = m_GameState.SoundMasterVolume;
+            m_VolumeItem = floatItem;
             floatItem.OnChanged += (value) =>
             {
                 m_GameState.SoundMasterVolume = value;
@@ -233,6 +237,10 @@ namespace Demolition
         private void StorageDevice_Selected()
         {
             m_GameState.LoadData();
+            // The loaded options take effect and show in the options menu.
+            Nearest<SoundBankComponent>().MasterVolume = m_GameState.SoundMasterVolume;
+            m_AvatarItem.Value = m_GameState.UseAvatar;
+            m_VolumeItem.Value = m_GameState.SoundMasterVolume;
         }
 
         private void StartGame_Click()
