@@ -394,7 +394,7 @@ namespace PlaceholderContent
         /// <summary>
         /// The boxes (centre, size) of the models that are not unit boxes: a model drawn unscaled
         /// takes its part's physics box or the room of the level files that it dresses; Rope is
-        /// scaled by its length and Test/Rock by its radius.
+        /// scaled by its length and Test/Rock by its radius. Keyed by file name, without folder.
         /// </summary>
         static readonly Dictionary<string, Vector3[]> PartBoxes = new Dictionary<string, Vector3[]>
         {
@@ -409,9 +409,9 @@ namespace PlaceholderContent
             { "HangingPlatform", new[] { Vector3.Zero, new Vector3(4, 0.2f, 4) } },
             { "ExplosivePack", new[] { Vector3.Zero, new Vector3(0.3f, 0.35f, 0.15f) } },
             { "Rope", new[] { Vector3.Zero, new Vector3(0.05f, 1, 0.05f) } },
-            { "Test/Rock", new[] { Vector3.Zero, new Vector3(2, 2, 2) } },
+            { "Rock", new[] { Vector3.Zero, new Vector3(2, 2, 2) } },
             { "Floor", new[] { Vector3.Zero, new Vector3(60, 1, 60) } },
-            { "Test/Terrain1", new[] { new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200) } },
+            { "Terrain1", new[] { new Vector3(0, -0.5f, 0), new Vector3(200, 1, 200) } },
             { "Courtyard", new[] { new Vector3(0, -0.05f, 0), new Vector3(30, 0.1f, 30) } },
             { "FloorSection1", new[] { new Vector3(0, -0.05f, 2), new Vector3(12, 0.1f, 16) } },
             { "CeilingSection1", new[] { new Vector3(0, 0.05f, -1), new Vector3(12, 0.1f, 10) } },

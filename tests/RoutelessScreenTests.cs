@@ -53,7 +53,7 @@ namespace Demolition.Tests
         }
 
         [Fact]
-        public void DroppedBodiesFallUntilPPausesThePhysics()
+        public void DroppedBodiesFallAndRestOnTheTerrainUntilPPausesThePhysics()
         {
             GameObject sceneRoot = Child(Show(manager => new MassivePhysicsScreen(manager)), "3dSceneRoot");
             GameHost.Instance.Frames(40);
@@ -62,6 +62,9 @@ namespace Demolition.Tests
             float[] after = Heights(sceneRoot);
             Assert.True(after.Length > before.Length);
             Assert.All(before.Zip(after), pair => Assert.True(pair.Second < pair.First));
+            // They fall 50 units, in about 3.2 s, onto the terrain's top at 0.
+            GameHost.Instance.Frames(300);
+            Assert.All(Heights(sceneRoot).Take(5), height => Assert.InRange(height, 0, 2));
 
             GameHost.Instance.Press(Keys.P);
             float[] paused = Heights(sceneRoot);

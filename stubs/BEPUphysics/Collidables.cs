@@ -1,5 +1,6 @@
 // Replacement for BEPUphysics v1 over Jitter2 2.13.0: only the types and members the game calls.
 using System.Collections.Generic;
+using System.Linq;
 using BEPUphysics.BroadPhaseSystems;
 using BEPUphysics.Collidables.Events;
 using BEPUphysics.CollisionRuleManagement;
@@ -32,7 +33,9 @@ namespace BEPUphysics.Collidables
     }
 
     /// <summary>
-    /// A fixed triangle mesh: a static Jitter2 body with one triangle shape per triangle.
+    /// A fixed triangle mesh: a static Jitter2 body with one triangle shape per triangle, and one
+    /// more with the winding turned, since Jitter2's triangles collide from their front only and
+    /// the mesh catches bodies from either side.
     /// </summary>
     public class StaticMesh : Collidable, ISpaceObject
     {
@@ -44,6 +47,12 @@ namespace BEPUphysics.Collidables
                 points[i] = vertices[i].ToJitter();
             }
             m_Mesh = new JTriangleMesh(points, indices, true);
+            int[] turned = (int[])indices.Clone();
+            for (int i = 0; i + 2 < turned.Length; i += 3)
+            {
+                (turned[i + 1], turned[i + 2]) = (turned[i + 2], turned[i + 1]);
+            }
+            m_BackMesh = new JTriangleMesh(points, turned, true);
             m_Material = new Material();
         }
 
@@ -70,7 +79,7 @@ namespace BEPUphysics.Collidables
             m_Body = space.World.CreateRigidBody();
             m_Body.Tag = this;
             m_Body.MotionType = MotionType.Static;
-            m_Body.AddShapes(TriangleShape.CreateAllShapes(m_Mesh), MassInertiaUpdateMode.Preserve);
+            m_Body.AddShapes(TriangleShape.CreateAllShapes(m_Mesh).Concat(TriangleShape.CreateAllShapes(m_BackMesh)), MassInertiaUpdateMode.Preserve);
             Material = m_Material;
         }
 
@@ -81,6 +90,7 @@ namespace BEPUphysics.Collidables
         }
 
         private readonly JTriangleMesh m_Mesh;
+        private readonly JTriangleMesh m_BackMesh;
         private Material m_Material;
         private RigidBody m_Body;
     }
