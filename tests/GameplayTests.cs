@@ -44,6 +44,53 @@ namespace Demolition.Tests
         }
 
         [Fact]
+        public void BodyHittingAHangingPlatformsRopeCutsIt()
+        {
+            GameObject room = null;
+            BuildingPart platform = GameHost.Instance.Run(game =>
+            {
+                room = NewRoom(game);
+                // The front right rope hangs at x = z = 1.9, from the platform's top at 0.1 to
+                // the anchor 2.5 above.
+                Box hammer = new Box(new Vector3(1.9f, 1.35f, 4), 0.3f, 0.3f, 0.3f, 1);
+                room.Find<PhysicsSpaceComponent>().Space.Add(hammer);
+                hammer.ApplyImpulse(hammer.Position, new Vector3(0, 0, -10));
+                return NewPart(room, "HangingPlatform", Vector3.Zero);
+            });
+            Assert.Equal(4, GameHost.Instance.Run(game => platform.Children.Count));
+
+            GameHost.Instance.Frames(30);
+
+            GameHost.Instance.Run(game =>
+            {
+                Assert.Equal(3, platform.Children.Count);
+                room.Remove();
+            });
+        }
+
+        [Fact]
+        public void CageDoorSwingsOpenAfterTwoSeconds()
+        {
+            GameObject room = null;
+            Entity door = GameHost.Instance.Run(game =>
+            {
+                room = NewRoom(game);
+                return NewPart(room, "CageDoor", Vector3.Zero).Find<EntityComponent>().Entity;
+            });
+
+            GameHost.Instance.Frames(110);
+            Assert.InRange(GameHost.Instance.Run(game => door.Position.Y), -0.05f, 0.05f);
+            // Open, the door stands out level from its hinge, 0.95 above its closed centre.
+            GameHost.Instance.Frames(90);
+
+            GameHost.Instance.Run(game =>
+            {
+                Assert.InRange(door.Position.Y, 0.85f, 1.05f);
+                room.Remove();
+            });
+        }
+
+        [Fact]
         public void ExplosionPushesDynamicPartsAwayAndLeavesKinematicOnes()
         {
             GameObject room = null;
