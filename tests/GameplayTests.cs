@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using BEPUphysics.Entities;
 using BEPUphysics.Entities.Prefabs;
 using Microsoft.Xna.Framework;
@@ -109,6 +110,43 @@ namespace Demolition.Tests
                 explosions.Explode(3, 2, Vector3.Zero);
                 Assert.True(parts[0].LinearVelocity.X > 0);
                 Assert.Equal(Vector3.Zero, parts[1].LinearVelocity);
+                room.Remove();
+            });
+        }
+
+        [Fact]
+        public void ActionCameraBacksOffForAMovingBodyFarOnTheNegativeSide()
+        {
+            GameObject room = null;
+            GameObject camera = null;
+            ActionCamera action = GameHost.Instance.Run(game =>
+            {
+                room = NewRoom(game);
+                ActionCamera created = new ActionCamera(room);
+                created.PlayerEntity = new Box(Vector3.Zero, 0.3f, 0.3f, 0.3f, 1);
+                created.InitializeFrom(new CameraComponent() { ViewInverse = Matrix.CreateTranslation(0, 0, 5) });
+                // With the player at the origin the centroid is at x = -2, so the far body lies 8
+                // from it and the near ones 3: the distance must fit 8, 8 / tan 40° × 2.5 ≈ 23.8.
+                foreach (Vector3 position in new[] { new Vector3(1, 1, 0), new Vector3(1, -1, 0), new Vector3(-10, 0, 0) })
+                {
+                    Box body = new Box(position, 0.3f, 0.3f, 0.3f, 1);
+                    room.Find<PhysicsSpaceComponent>().Space.Add(body);
+                    new GameObject("Mover", room).AddComponent(new EntityComponent(body));
+                    body.ApplyImpulse(position, Vector3.UnitZ);
+                }
+                created.TrackedObjects.Add(room);
+                camera = game.RenderManager.ActiveCamera;
+                game.RenderManager.ActiveCamera = created;
+                return created;
+            });
+
+            GameHost.Instance.Frames(1);
+
+            GameHost.Instance.Run(game =>
+            {
+                game.RenderManager.ActiveCamera = camera;
+                float distance = (float)typeof(ActionCamera).GetField("m_TargetDistance", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(action);
+                Assert.InRange(distance, 23.5f, 24.5f);
                 room.Remove();
             });
         }

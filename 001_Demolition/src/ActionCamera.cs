@@ -297,12 +297,10 @@ namespace Demolition
             for (int i = 0; i < m_Pois.Count; i++)
             {
                 Vector3 deviation = m_Pois[i] - centroid;
-                // Only positive deviations count, and the maximum starts at zero, so a point far
-                // off on the negative side of an axis is only measured through the opposite
-                // points' positive offset.
-                maxCoordinate = MathHelper.Max(maxCoordinate, deviation.X);
-                maxCoordinate = MathHelper.Max(maxCoordinate, deviation.Y);
-                maxCoordinate = MathHelper.Max(maxCoordinate, deviation.Z);
+                // Deviations count on either side of the centroid.
+                maxCoordinate = MathHelper.Max(maxCoordinate, Math.Abs(deviation.X));
+                maxCoordinate = MathHelper.Max(maxCoordinate, Math.Abs(deviation.Y));
+                maxCoordinate = MathHelper.Max(maxCoordinate, Math.Abs(deviation.Z));
             }
 
 
