@@ -174,16 +174,22 @@ namespace Demolition
                 {
                 }
 
-                // Unlike the score line, these parses are not guarded. A truncated or corrupt file
-                // throws here, and the reader and container are left open.
-                HighestUnlockedFloor = int.Parse(reader.ReadLine());
-                HighestUnlockedLevelIndex = int.Parse(reader.ReadLine());
+                // Like the score line, a truncated or corrupt file keeps the values parsed before
+                // the error and leaves the rest unchanged.
+                try
+                {
+                    HighestUnlockedFloor = int.Parse(reader.ReadLine());
+                    HighestUnlockedLevelIndex = int.Parse(reader.ReadLine());
 
-                // Invariant culture matches SaveData, so a file written under one locale reads
-                // back correctly under another.
-                MusicMasterVolume = float.Parse(reader.ReadLine(), NumberFormatInfo.InvariantInfo);
-                SoundMasterVolume = float.Parse(reader.ReadLine(), NumberFormatInfo.InvariantInfo);
-                UseAvatar = bool.Parse(reader.ReadLine());
+                    // Invariant culture matches SaveData, so a file written under one locale reads
+                    // back correctly under another.
+                    MusicMasterVolume = float.Parse(reader.ReadLine(), NumberFormatInfo.InvariantInfo);
+                    SoundMasterVolume = float.Parse(reader.ReadLine(), NumberFormatInfo.InvariantInfo);
+                    UseAvatar = bool.Parse(reader.ReadLine());
+                }
+                catch
+                {
+                }
 
                 reader.Close();
             }

@@ -244,9 +244,9 @@ namespace Demolition
 			{
 				slev = m_LevelManager.CurrentLevel.Index;
 			}
-			// Picks the current level only when it falls inside this floor's six-slot window, and
-			// otherwise leaves the first room selected.
-			if ( slev >= lindex && slev < lindex + RoomsPerFloor )
+			// Picks the current level only when it is one of this floor's rooms, and otherwise
+			// leaves the first room selected.
+			if ( slev >= lindex && slev < lindex + m_RoomMenu.ItemRoot.Children.Count )
 			{
 				m_RoomMenu.SelectedIndex = slev - lindex;
 			}
