@@ -79,7 +79,7 @@ namespace Demolition
                 sprite.Component.Visible = false;
 
                 // Move left for the next icon
-                topRightCenter.X -= ICON_SIZE + ICON_SPACING;
+                topRightCenter.X -= (ICON_SIZE + ICON_SPACING) / aspectRatio;
             }
 
             // Create the selection indicator ball

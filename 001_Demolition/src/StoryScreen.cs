@@ -188,10 +188,10 @@ namespace Demolition
 			}
 
 			// Transition to next dialog if A or Space or Enter pressed
-			if ( inputContext.IsSinglePress( Buttons.A ) || inputContext.IsSinglePress( Keys.Space ) || inputContext.IsSinglePress( Keys.Enter ) )
+			if ( m_CurrentDialogIndex != -2 && ( inputContext.IsSinglePress( Buttons.A ) || inputContext.IsSinglePress( Keys.Space ) || inputContext.IsSinglePress( Keys.Enter ) ) )
 			{
-				// Pressing next during the -2/-1 wait raises the index too, and the timer later
-				// resets it to 0.
+				// Next is ignored until the intro transition is done. Pressing it during the -1
+				// wait raises the index too, and the timer later resets it to 0.
 				m_CurrentDialogIndex += 1;
 
 				// When exceed, go to title
