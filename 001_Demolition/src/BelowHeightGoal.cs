@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using TalneTix.GameFramework;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -66,7 +67,7 @@ namespace Demolition
             }
             if (parameters.TryGetValue("Height", out value) && value != null)
             {
-                this.m_TargetHeight = float.Parse(value);
+                this.m_TargetHeight = float.Parse(value, NumberFormatInfo.InvariantInfo);
                 return;
             }
             this.m_TargetHeight = 20f;

@@ -260,10 +260,14 @@ namespace Demolition
             Hotspots[hotspotIndex].ToolIcon = icon;
 
             // Keeps the selection tint when a tool is added at the spot already selected, since
-            // UpdateSelectedHotspot tints only on a change.
+            // UpdateSelectedHotspot tints only on a change; a pooled icon may still carry it.
             if (hotspotIndex == SelectedIndex)
             {
                 icon.Find<InstancedModelComponent>().InstanceTint = Nearest<MaterialSetComponent>()["ToolIconSelected"].Tint;
+            }
+            else
+            {
+                icon.Find<InstancedModelComponent>().InstanceTint = Vector4.Zero;
             }
 
             m_HotspotIcons[hotspotIndex].Find<RenderableComponent>().Visible = false;

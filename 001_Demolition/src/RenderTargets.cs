@@ -10,10 +10,12 @@ namespace Demolition {
         public static RenderTarget2D SceneTemp2;
 
         /// <summary>
-        /// Only Scene3d is released here. SceneTemp and SceneTemp2 are left alone.
+        /// Releases all three targets.
         /// </summary>
         public static void Dispose() {
             Scene3d.Dispose();
+            SceneTemp.Dispose();
+            SceneTemp2.Dispose();
         }
 
         /// <summary>
