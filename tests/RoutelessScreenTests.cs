@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Microsoft.Xna.Framework.Input;
 using TalneTix.GameFramework;
@@ -16,7 +15,7 @@ namespace Demolition.Tests
         public void StageSelectDownMovesTheMarkerAndEnterDescribesThatLevel()
         {
             GameHost.Instance.Run(game => game.Root.Find<LevelManagerComponent>().SetCurrentLevel(0));
-            GameObject select = Show(manager => new StageSelectScreen(manager));
+            GameObject select = ScreenTests.Start(manager => new StageSelectScreen(manager));
             TextComponent menu = Child(select, "MenuText").Find<TextComponent>();
 
             GameHost.Instance.Press(Keys.Down);
@@ -40,7 +39,7 @@ namespace Demolition.Tests
         [Fact]
         public void SpaceAddsAHundredInstancesToTheThousand()
         {
-            GameObject screen = Show(manager => new InstancingTestScreen(manager));
+            GameObject screen = ScreenTests.Start(manager => new InstancingTestScreen(manager));
             TextComponent count = screen.Find<TextComponent>();
             Assert.Equal("1000", count.TextBuilder.ToString());
 
@@ -49,13 +48,13 @@ namespace Demolition.Tests
             Assert.Equal(1100, GameHost.Instance.Run(game =>
                 Child(screen, "3dSceneRoot").Children.Count(child => child.Find<InstancedModelComponent>() != null)));
 
-            Show(manager => new TitleScreen(manager));
+            ScreenTests.Start(manager => new TitleScreen(manager));
         }
 
         [Fact]
         public void DroppedBodiesFallAndRestOnTheTerrainUntilPPausesThePhysics()
         {
-            GameObject sceneRoot = Child(Show(manager => new MassivePhysicsScreen(manager)), "3dSceneRoot");
+            GameObject sceneRoot = Child(ScreenTests.Start(manager => new MassivePhysicsScreen(manager)), "3dSceneRoot");
             GameHost.Instance.Frames(40);
             float[] before = Heights(sceneRoot);
             GameHost.Instance.Frames(20);
@@ -71,29 +70,7 @@ namespace Demolition.Tests
             GameHost.Instance.Frames(20);
             Assert.Equal(paused, Heights(sceneRoot));
 
-            Show(manager => new TitleScreen(manager));
-        }
-
-        /// <summary>
-        /// Takes every popup off and transitions to the new screen until it is fully on.
-        /// </summary>
-        private static GameObject Show(Func<ScreenManager, GameObject> newScreen)
-        {
-            GameObject screen = GameHost.Instance.Run(game =>
-            {
-                foreach (GameObject popup in game.ScreenManager.Popups.Children.ToList())
-                {
-                    popup.Remove();
-                }
-                GameObject created = newScreen(game.ScreenManager);
-                game.ScreenManager.TransitionTo(created);
-                return created;
-            });
-            for (int i = 0; i < 300 && GameHost.Instance.Run(game => screen.Find<GameScreenComponent>().TransitionPosition) < 1; i++)
-            {
-                GameHost.Instance.Frames(1);
-            }
-            return screen;
+            ScreenTests.Start(manager => new TitleScreen(manager));
         }
 
         private static GameObject Child(GameObject parent, string name)

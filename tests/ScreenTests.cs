@@ -162,7 +162,7 @@ namespace Demolition.Tests
         /// Takes every popup off, resets the unlocks and options, and transitions to the new screen
         /// until it is fully on.
         /// </summary>
-        private static GameObject Start(Func<ScreenManager, GameObject> newScreen, bool playerKnown = true)
+        internal static GameObject Start(Func<ScreenManager, GameObject> newScreen, bool playerKnown = true)
         {
             GameObject screen = GameHost.Instance.Run(game =>
             {
