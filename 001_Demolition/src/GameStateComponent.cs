@@ -77,9 +77,8 @@ namespace Demolition
             DestructiblesRemaining = 0;
             LevelIsStable = false;
 
-            // True means "everything is at rest"; it is cleared as soon as any piece moves faster
-            // than the threshold.
-            bool movement = true;
+            // Cleared as soon as any piece moves faster than the threshold.
+            bool atRest = true;
 
             List<FrameworkComponent> entityComponents = Owner.Game.Locator.GetComponents(typeof(EntityComponent));
             for (int componentIndex = 0; componentIndex < entityComponents.Count; componentIndex++)
@@ -115,11 +114,11 @@ namespace Demolition
                 float totalVelocity = component.Entity.LinearVelocity.Length() + component.Entity.AngularVelocity.Length();
                 if (totalVelocity > 0.6f)
                 {
-                    movement = false;
+                    atRest = false;
                 }
             }
 
-            if (movement)
+            if (atRest)
             {
                 m_LevelStableTimer += elapsedSeconds;
             }
@@ -156,12 +155,12 @@ namespace Demolition
 
                 LevelManagerComponent levelManager = Owner.Find<LevelManagerComponent>();
 
-                string str = reader.ReadLine();
+                string scoreLine = reader.ReadLine();
                 try
                 {
                     // Scores beyond the number of levels are ignored. A malformed score line keeps
                     // the scores parsed before the error and leaves the rest unchanged.
-                    string[] scores = str.Split(',');
+                    string[] scores = scoreLine.Split(',');
                     for (int i = 0; i < scores.Length; i++)
                     {
                         if (i < levelManager.HighScores.Count)

@@ -106,7 +106,7 @@ namespace Demolition
 
             m_Character = new SimpleCharacterController(
                 Vector3.Zero, 
-                MOUSE_SENSITIVITY,
+                1.5f,
                 1.3f, 0.1f, 1.0f);
 
             m_Character.Acceleration = 12.0f;

@@ -217,7 +217,7 @@ namespace Demolition
                     lives.RemoveAt(0);
                 }
             }
-            m_Launcher.UnloadProjetile();
+            m_Launcher.UnloadProjectile();
             m_Projectile.Remove();
             m_Projectile.Dispose();
             LoadProjectile();

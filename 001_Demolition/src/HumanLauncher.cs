@@ -108,7 +108,7 @@ namespace Demolition
 		/// <summary>
 		/// Unloads the projectile.
 		/// </summary>
-		public void UnloadProjetile()
+		public void UnloadProjectile()
 		{
 			m_Projectile = null;
 			m_PathPredictor.IsVisible = false;

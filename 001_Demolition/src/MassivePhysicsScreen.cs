@@ -195,9 +195,9 @@ namespace Demolition {
         /// Returns a value in [min, max), since NextDouble never returns 1.
         /// </summary>
         float RandomNumberBetween(float min, float max) {
-            var range = (float)m_Random.NextDouble();
+            var fraction = (float)m_Random.NextDouble();
             var difference = max - min;        
-            return min + difference * range;
+            return min + difference * fraction;
         }
 
         Vector3 GetRandomPosition() {

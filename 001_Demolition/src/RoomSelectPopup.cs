@@ -146,10 +146,10 @@ namespace Demolition
 		//-------------------------------------------------------
 		private void RoomMenuItem_Click()
 		{
-			GameLevel firstLevelInRoom = m_LevelManager.GetFirstLevelInFloor( CurrentFloor );
+			GameLevel firstLevelInFloor = m_LevelManager.GetFirstLevelInFloor( CurrentFloor );
 			// The menu slot maps to a level index by offsetting from the floor's first level. This
 			// holds because SetFloor adds the rooms in consecutive level order.
-			int newLevelIndex = firstLevelInRoom.Index + m_RoomMenu.SelectedIndex;
+			int newLevelIndex = firstLevelInFloor.Index + m_RoomMenu.SelectedIndex;
 
 			// If selected level is unlocked
 			if ( newLevelIndex <= m_GameState.HighestUnlockedLevelIndex )
@@ -192,7 +192,7 @@ namespace Demolition
 			m_TitleText.TextBuilder.Append( StringUtilities.GetOrdinal( floorNumber ) + " Floor" );
 
 			// Find the first level that has the same floor
-			int lindex = m_LevelManager.GetFirstLevelInFloor( floorNumber ).Index;
+			int firstLevelIndex = m_LevelManager.GetFirstLevelInFloor( floorNumber ).Index;
 
 			// Build rooms
 			m_RoomMenu.ItemRoot.Empty();
@@ -201,9 +201,9 @@ namespace Demolition
 			for ( int i = 0; i < RoomsPerFloor; ++i )
 			{
 				GameLevel thisLevel = null;
-				if ( lindex + i < m_LevelManager.Levels.Count )
+				if ( firstLevelIndex + i < m_LevelManager.Levels.Count )
 				{
-					thisLevel = m_LevelManager.Levels[lindex + i];
+					thisLevel = m_LevelManager.Levels[firstLevelIndex + i];
 				}
 
 				// If not found or not on this floor, fall out
@@ -237,18 +237,18 @@ namespace Demolition
 			m_RoomMenu.SelectedIndex = 0;
 
 			// If current level is in this floor, select it
-			int slev = 0;
-			// With no current level, slev stays 0, so floor 1 still selects its first room when it
-			// starts at level 0.
+			int currentLevelIndex = 0;
+			// With no current level, currentLevelIndex stays 0, so floor 1 still selects its first
+			// room when it starts at level 0.
 			if ( m_LevelManager.CurrentLevel != null )
 			{
-				slev = m_LevelManager.CurrentLevel.Index;
+				currentLevelIndex = m_LevelManager.CurrentLevel.Index;
 			}
 			// Picks the current level only when it is one of this floor's rooms, and otherwise
 			// leaves the first room selected.
-			if ( slev >= lindex && slev < lindex + m_RoomMenu.ItemRoot.Children.Count )
+			if ( currentLevelIndex >= firstLevelIndex && currentLevelIndex < firstLevelIndex + m_RoomMenu.ItemRoot.Children.Count )
 			{
-				m_RoomMenu.SelectedIndex = slev - lindex;
+				m_RoomMenu.SelectedIndex = currentLevelIndex - firstLevelIndex;
 			}
 
 			// Update rooms
@@ -281,8 +281,8 @@ namespace Demolition
 		/// </summary>
 		private GameLevel GetSelectedLevel()
 		{
-			GameLevel firstLevelInRoom = m_LevelManager.GetFirstLevelInFloor( CurrentFloor );
-			int index = firstLevelInRoom.Index + m_RoomMenu.SelectedIndex;
+			GameLevel firstLevelInFloor = m_LevelManager.GetFirstLevelInFloor( CurrentFloor );
+			int index = firstLevelInFloor.Index + m_RoomMenu.SelectedIndex;
 			// Returns null when the selection runs past the end of the level list.
 			if ( index < m_LevelManager.Levels.Count )
 			{

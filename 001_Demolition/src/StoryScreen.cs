@@ -62,15 +62,15 @@ namespace Demolition
 			Vector2 dialogBoxTwoPosition = new Vector2( 54, 55 ) / backgroundSize + dialogBoxTwoSize / 2.0f;
 
 			// Line 1
-			SpriteComponent originalBoxItem = new SpriteComponent();
+			SpriteComponent dialogBoxItemOne = new SpriteComponent();
 			// Every dialog starts fully transparent. OnUpdate fades in only the one whose child
 			// index equals m_CurrentDialogIndex, so the order the components are added here sets
 			// the story order.
-			originalBoxItem.Alpha = 0;
-			originalBoxItem.Position = dialogBoxOnePosition;
-			originalBoxItem.Size = dialogBoxOneSize;
-			originalBoxItem.Texture = GetContentManager().Load<Texture2D>( "Content/Textures/StoryDialog1" );
-			m_DialogBase.AddComponent( originalBoxItem );
+			dialogBoxItemOne.Alpha = 0;
+			dialogBoxItemOne.Position = dialogBoxOnePosition;
+			dialogBoxItemOne.Size = dialogBoxOneSize;
+			dialogBoxItemOne.Texture = GetContentManager().Load<Texture2D>( "Content/Textures/StoryDialog1" );
+			m_DialogBase.AddComponent( dialogBoxItemOne );
 
 			// Line 2
 			SpriteComponent dialogBoxItemTwo = new SpriteComponent();

@@ -27,10 +27,10 @@ namespace Demolition.BuildingParts
             entity.Material = EntityMaterials.StickyBouncy;
             AddEntityComponent(entity, partSettings);
 
-            InstancedModelComponent instancedModelPost = new InstancedModelComponent();
-            instancedModelPost.Model = GetContentManager().Load<Model>("Content/Models/Cage2x2");
-            instancedModelPost.Material = Nearest<MaterialSetComponent>()["BouncySurface"];
-            AddComponent(instancedModelPost);
+            InstancedModelComponent instancedModel = new InstancedModelComponent();
+            instancedModel.Model = GetContentManager().Load<Model>("Content/Models/Cage2x2");
+            instancedModel.Material = Nearest<MaterialSetComponent>()["BouncySurface"];
+            AddComponent(instancedModel);
         }
     }
 }

@@ -21,14 +21,14 @@ namespace Demolition.BuildingParts
             AddPartToParent(partSettings, buildingRoot, sceneryRoot);
 
             // Create a box entity to define the panel
-            const float halfPanelWidth = 2.0f;
-            const float halfPanelHeight = 2.0f;
-            // The Box constructor takes full width, height and length, so these "half" values give
-            // a 2 x 2 x 0.1 box.
+            const float panelWidth = 2.0f;
+            const float panelHeight = 2.0f;
+            // The Box constructor takes full width, height and length, so this is a 2 x 2 x 0.1
+            // box.
             Box box = new Box(
                 partSettings.Position,
-                halfPanelWidth,
-                halfPanelHeight,
+                panelWidth,
+                panelHeight,
                 0.1f);
             // A zero margin keeps the thin panel's collision surface on its visible faces instead
             // of padding it outward.

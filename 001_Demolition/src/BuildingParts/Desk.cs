@@ -11,10 +11,10 @@ namespace Demolition.BuildingParts
             float main_width = 1.5f;
             float main_height = 1.5f;
             float main_depth = 3;
-            float gravity_multiplier = 3;
+            float mass = 3;
 
             // create entity
-            BEPUphysics.Entities.Prefabs.Box entity = new BEPUphysics.Entities.Prefabs.Box(partSettings.Position, main_width, main_height, main_depth, gravity_multiplier);
+            BEPUphysics.Entities.Prefabs.Box entity = new BEPUphysics.Entities.Prefabs.Box(partSettings.Position, main_width, main_height, main_depth, mass);
             // A zero margin keeps the collision surface at the exact box size given above.
             entity.CollisionInformation.Shape.CollisionMargin = 0f;
 
