@@ -173,7 +173,7 @@ namespace Demolition
         {
             // Skipping the update also stops the POI bookkeeping, so the limits stay as they were
             // until this camera becomes active again.
-            if ((Game.RenderManager.ActiveCamera != this))
+            if (Game.RenderManager.ActiveCamera != this)
             {
                 return;
             }
@@ -218,7 +218,7 @@ namespace Demolition
                 {
                     // Scaled by frame time, so the push per second stays at 20 regardless of frame
                     // rate.
-                    impulse *= (float)(gameTime.ElapsedGameTime.TotalSeconds) * 20f;
+                    impulse *= (float)gameTime.ElapsedGameTime.TotalSeconds * 20f;
                     m_CameraEntity.ApplyImpulse(m_CameraEntity.Position, impulse);
                 }
             }

@@ -154,7 +154,7 @@ namespace Demolition
 
                     // Cast against this entity only, from the blast centre, to find the surface
                     // point to push at.
-                    bool hit = ((BroadPhaseEntry)collidable).RayCast(ray, float.PositiveInfinity, out rayHit);
+                    bool hit = collidable.RayCast(ray, float.PositiveInfinity, out rayHit);
 
                     if( hit )
                     {
@@ -162,7 +162,7 @@ namespace Demolition
 
                         // Push falls off linearly with the distance to the hit surface: with
                         // radius 10, a hit at 2.5 gives 0.75.
-                        float distFactor = 1.0f - (float)(distance / ExplodeRadius) ;
+                        float distFactor = 1.0f - distance / ExplodeRadius ;
                         // Hits past the radius would go negative; the clamp keeps the push
                         // pointing outward.
                         distFactor = MathHelper.Clamp( distFactor, 0.0000001f, 1.0f ); // For the very edge of the sphere.

@@ -301,7 +301,6 @@ namespace Demolition
             Vector3 right = Vector3.Cross(viewVector, Vector3.Up);
             Vector3 up = Vector3.Cross(right, viewVector);
 
-            Vector3 cameraTop = up;
             // The eye sits 0.8 above the character body's position.
             var eyePosition = m_Character.Body.Position + EYE_OFFSET;
 
@@ -309,7 +308,7 @@ namespace Demolition
 
             m_CameraComponent.View = Matrix.CreateLookAt(eyePosition, 
                                                                eyePosition + viewVector, 
-                                                               cameraTop);
+                                                               up);
 
             m_CameraComponent.ViewInverse = Matrix.Invert(m_CameraComponent.View);
 

@@ -65,7 +65,7 @@ namespace Demolition
             ambientLight.Color = new Vector4(0.2f, 0.2f, 0.2f, 1.0f);
             m_3dSceneRoot.AddComponent( ambientLight );
 
-            ConcreteFloor floor = new ConcreteFloor( m_3dSceneRoot );
+            new ConcreteFloor( m_3dSceneRoot );
 
             // Starts with 1000 instances; each Space or RightShoulder press adds another 100.
             AddInstances( 1000 );

@@ -15,8 +15,7 @@ namespace Demolition {
             int result = string.Compare(x.Title, y.Title);
             int diff = x.Floor - y.Floor;
             // Assumes floor differences are small enough that shifting by 16 does not overflow.
-            int score = (diff << 16) + result;
-            return score;
+            return (diff << 16) + result;
         }
     }
 }

@@ -202,8 +202,7 @@ namespace Demolition {
 
         Vector3 GetRandomPosition() {
             // Objects spawn 50 units up, over a 200 by 200 area centered on the origin.
-            var rockPosition = new Vector3(RandomNumberBetween(-100.0f, 100.0f), 50.0f, RandomNumberBetween(-100.0f, 100.0f));
-            return rockPosition;
+            return new Vector3(RandomNumberBetween(-100.0f, 100.0f), 50.0f, RandomNumberBetween(-100.0f, 100.0f));
         }
 
         int m_FrameCount = 0;

@@ -32,7 +32,7 @@ namespace Demolition
             m_Text.Position = new Vector2(0.1f, 0.1f);
             m_Text.Size = 0.04f;
 
-            var text = new ComponentWrapper<TextComponent>(this, m_Text);
+            new ComponentWrapper<TextComponent>(this, m_Text);
 
             var updater = new UpdateableComponent();
             updater.OnUpdate = OnUpdate;

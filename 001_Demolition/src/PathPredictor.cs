@@ -84,8 +84,7 @@ namespace Demolition
 					continue;
 				}
 				m_PathDots[i].IsVisible = true;
-				Vector3 position = new Vector3();
-				position = v0 * t + p0;
+				Vector3 position = v0 * t + p0;
 				// Standard projectile height: y0 plus vy0 times t plus half g t squared.
 				position.Y = 1.0f / 2.0f * g * t * t + vy0 * t + y0;
 				m_PathDots[i].Position = position;

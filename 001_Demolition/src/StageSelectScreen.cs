@@ -51,7 +51,7 @@ namespace Demolition
                 m_LevelManager.SetCurrentLevel(0);
             m_SelectedLevelIndex = m_LevelManager.CurrentLevel.Index;
 
-            var moneyDisplay = new MoneyDisplay(this);
+            new MoneyDisplay(this);
 
             // Title Text
             var text = new ComponentWrapper<TextComponent>("TitleText", this);

@@ -47,8 +47,6 @@ namespace TalneTix.GameFramework
         #region INTERFACE
         public void ApplyPost(RenderTarget2D sourceTarget, RenderTarget2D destinationTarget, float frameElapsedSeconds)
         {
-            RenderTarget2D temp;
-
             // Reach profile devices cannot render to HdrBlendable targets, so the scene is copied
             // through unchanged, as it is when HDR is disabled.
             if (!this.Enabled || m_RootObject.Game.GraphicsDevice.GraphicsProfile == GraphicsProfile.Reach)
@@ -171,7 +169,7 @@ namespace TalneTix.GameFramework
             m_SpriteBatch.End();
 
             //Exchange current and last luminance maps.
-            temp = m_LuminanceLastFrame;
+            RenderTarget2D temp = m_LuminanceLastFrame;
             m_LuminanceLastFrame = m_LuminanceCurrentAdapted;
             m_LuminanceCurrentAdapted = temp;
         }

@@ -34,7 +34,7 @@ namespace Demolition.BuildingParts {
             AddEntityComponent(door, partSettings);
             
             // The camera ignores the door
-            var cameraTag = (Nearest<EntityComponent>().Entity.Tag as EntityTag);
+            var cameraTag = Nearest<EntityComponent>().Entity.Tag as EntityTag;
             cameraTag.IgnoredByCamera = true;
 
             // Hinge

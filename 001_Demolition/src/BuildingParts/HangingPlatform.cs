@@ -71,7 +71,7 @@ namespace Demolition.BuildingParts
             worldAnchorOffsets[0] = new Vector3(1, 0, 1) * m_PlatformBox.HalfWidth * Shortener + partSettings.Position;
             worldAnchorOffsets[1] = new Vector3(-1, 0, 1) * m_PlatformBox.HalfWidth * Shortener + partSettings.Position;
             worldAnchorOffsets[2] = new Vector3(-1, 0, -1) * m_PlatformBox.HalfWidth * Shortener + partSettings.Position;
-            worldAnchorOffsets[3] = new Vector3(1, 0, -1) * m_PlatformBox.HalfWidth * Shortener + partSettings.Position; ;
+            worldAnchorOffsets[3] = new Vector3(1, 0, -1) * m_PlatformBox.HalfWidth * Shortener + partSettings.Position;
             for (int i = 0; i < worldAnchorOffsets.Length; i++)
             {
                 // Raises the anchor to the platform's top face, since the box position is its
