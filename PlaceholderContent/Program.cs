@@ -134,8 +134,8 @@ namespace PlaceholderContent
             for (int i = 0; i < size * size; ++i)
             {
                 float x = i % size - size / 2 + 0.5f, y = i / size - size / 2 + 0.5f;
-                float squared = x * x + y * y;
-                if (!disc || (squared <= size * size / 4 && (!ring || squared >= size * size * 9 / 64)))
+                float distanceSquared = x * x + y * y;
+                if (!disc || (distanceSquared <= size * size / 4 && (!ring || distanceSquared >= size * size * 9 / 64)))
                 {
                     BitConverter.TryWriteBytes(rgba.AsSpan(i * 4), colour);
                 }
@@ -195,19 +195,19 @@ namespace PlaceholderContent
         /// SpriteFontReader data: printable ASCII of DejaVu Sans at the given pixel height, glyphs packed
         /// in rows into one premultiplied white Color texture, default character '?'.
         /// </summary>
-        static unsafe byte[] Font(byte[] ttf, int pixels)
+        static unsafe byte[] Font(byte[] ttf, int pixelHeight)
         {
             StbTrueType.stbtt_fontinfo font = StbTrueType.CreateFont(ttf, 0);
-            float scale = StbTrueType.stbtt_ScaleForPixelHeight(font, pixels);
+            float scale = StbTrueType.stbtt_ScaleForPixelHeight(font, pixelHeight);
             int ascent, descent, lineGap;
             StbTrueType.stbtt_GetFontVMetrics(font, &ascent, &descent, &lineGap);
             int baseline = (int)Math.Ceiling(ascent * scale);
             int lineSpacing = (int)Math.Ceiling((ascent - descent + lineGap) * scale);
 
             const int First = 32, Count = 95;
-            int width = pixels > 40 ? 1024 : 512;
+            int width = pixelHeight > 40 ? 1024 : 512;
             var boxes = new int[Count, 4];
-            var bounds = new int[Count, 2];
+            var texturePositions = new int[Count, 2];
             var kerning = new Vector3[Count];
             int x = 0, y = 0, rowHeight = 0;
             for (int i = 0; i < Count; ++i)
@@ -225,19 +225,19 @@ namespace PlaceholderContent
                 boxes[i, 1] = y0;
                 boxes[i, 2] = x1 - x0;
                 boxes[i, 3] = y1 - y0;
-                bounds[i, 0] = x;
-                bounds[i, 1] = y;
+                texturePositions[i, 0] = x;
+                texturePositions[i, 1] = y;
                 kerning[i] = new Vector3(x0, x1 - x0, advance * scale - x1);
                 x += x1 - x0 + 1;
                 rowHeight = Math.Max(rowHeight, y1 - y0);
             }
             int height = y + rowHeight;
             var alpha = new byte[width * height];
-            fixed (byte* pixelsPtr = alpha)
+            fixed (byte* alphaPtr = alpha)
             {
                 for (int i = 0; i < Count; ++i)
                 {
-                    StbTrueType.stbtt_MakeCodepointBitmap(font, pixelsPtr + bounds[i, 1] * width + bounds[i, 0],
+                    StbTrueType.stbtt_MakeCodepointBitmap(font, alphaPtr + texturePositions[i, 1] * width + texturePositions[i, 0],
                         boxes[i, 2], boxes[i, 3], width, scale, scale, First + i);
                 }
             }
@@ -262,8 +262,8 @@ namespace PlaceholderContent
                     w.Write(Count);
                     for (int i = 0; i < Count; ++i)
                     {
-                        w.Write(list == 0 ? bounds[i, 0] : 0);
-                        w.Write(list == 0 ? bounds[i, 1] : baseline + boxes[i, 1]);
+                        w.Write(list == 0 ? texturePositions[i, 0] : 0);
+                        w.Write(list == 0 ? texturePositions[i, 1] : baseline + boxes[i, 1]);
                         w.Write(boxes[i, 2]);
                         w.Write(boxes[i, 3]);
                     }
@@ -334,7 +334,7 @@ namespace PlaceholderContent
                 return new Vector3(Vertices[i * 8], Vertices[i * 8 + 1], Vertices[i * 8 + 2]);
             }
 
-            public int Count
+            public int VertexCount
             {
                 get { return Vertices.Count / 8; }
             }
@@ -351,7 +351,7 @@ namespace PlaceholderContent
             {
                 Vector3 n = axes[face / 2] * (face % 2 == 0 ? 1 : -1);
                 Vector3 u = axes[(face / 2 + 1) % 3], v = axes[(face / 2 + 2) % 3];
-                int first = mesh.Count;
+                int first = mesh.VertexCount;
                 for (int corner = 0; corner < 4; ++corner)
                 {
                     float su = corner == 1 || corner == 2 ? 1 : -1, sv = corner >= 2 ? 1 : -1;
@@ -490,14 +490,14 @@ namespace PlaceholderContent
                     w.Write(mesh.Name);
                     w.Write((byte)(m + 2));
                     Vector3 min = mesh.Position(0), max = min;
-                    for (int i = 1; i < mesh.Count; ++i)
+                    for (int i = 1; i < mesh.VertexCount; ++i)
                     {
                         min = Vector3.Min(min, mesh.Position(i));
                         max = Vector3.Max(max, mesh.Position(i));
                     }
                     Vector3 centre = (min + max) / 2;
                     float radius = 0;
-                    for (int i = 0; i < mesh.Count; ++i)
+                    for (int i = 0; i < mesh.VertexCount; ++i)
                     {
                         radius = Math.Max(radius, Vector3.Distance(centre, mesh.Position(i)));
                     }
@@ -508,7 +508,7 @@ namespace PlaceholderContent
                     w.Write7BitEncodedInt(0);
                     w.Write(1);
                     w.Write(0);
-                    w.Write(mesh.Count);
+                    w.Write(mesh.VertexCount);
                     w.Write(0);
                     w.Write(mesh.Indices.Count / 3);
                     w.Write7BitEncodedInt(0);
@@ -530,7 +530,7 @@ namespace PlaceholderContent
                     {
                         w.Write(value);
                     }
-                    w.Write((uint)mesh.Count);
+                    w.Write((uint)mesh.VertexCount);
                     mesh.Vertices.ForEach(w.Write);
 
                     w.Write7BitEncodedInt(5);

@@ -118,8 +118,8 @@ namespace Demolition.Tests
         public void ActionCameraBacksOffForAMovingBodyFarOnTheNegativeSide()
         {
             GameObject room = null;
-            GameObject camera = null;
-            ActionCamera action = GameHost.Instance.Run(game =>
+            GameObject previousCamera = null;
+            ActionCamera actionCamera = GameHost.Instance.Run(game =>
             {
                 room = NewRoom(game);
                 ActionCamera created = new ActionCamera(room);
@@ -135,7 +135,7 @@ namespace Demolition.Tests
                     body.ApplyImpulse(position, Vector3.UnitZ);
                 }
                 created.TrackedObjects.Add(room);
-                camera = game.RenderManager.ActiveCamera;
+                previousCamera = game.RenderManager.ActiveCamera;
                 game.RenderManager.ActiveCamera = created;
                 return created;
             });
@@ -144,8 +144,8 @@ namespace Demolition.Tests
 
             GameHost.Instance.Run(game =>
             {
-                game.RenderManager.ActiveCamera = camera;
-                float distance = (float)typeof(ActionCamera).GetField("m_TargetDistance", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(action);
+                game.RenderManager.ActiveCamera = previousCamera;
+                float distance = (float)typeof(ActionCamera).GetField("m_TargetDistance", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(actionCamera);
                 Assert.InRange(distance, 23.5f, 24.5f);
                 room.Remove();
             });

@@ -175,7 +175,7 @@ namespace Demolition.Tests
                 state.HighestUnlockedLevelIndex = 0;
                 state.UseAvatar = false;
                 state.SoundMasterVolume = 1;
-                game.PrimaryPlayer = playerKnown ? PlayerIndex.One : (PlayerIndex?)null;
+                game.PrimaryPlayer = playerKnown ? PlayerIndex.One : null;
                 GameObject created = newScreen(game.ScreenManager);
                 game.ScreenManager.TransitionTo(created);
                 return created;

@@ -79,10 +79,10 @@ namespace Demolition
             m_Background.Alpha = m_Lock.Alpha = m_GradeA.Alpha = m_TransitionPosition;
         }
 
-        private SpriteComponent LoadSprite(string texture)
+        private SpriteComponent LoadSprite(string textureName)
         {
             SpriteComponent sprite = new SpriteComponent();
-            sprite.Texture = m_RoomMenu.Content.Load<Texture2D>(texture);
+            sprite.Texture = m_RoomMenu.Content.Load<Texture2D>(textureName);
             sprite.Alpha = 0;
             return sprite;
         }

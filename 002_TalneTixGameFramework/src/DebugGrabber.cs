@@ -28,7 +28,7 @@ namespace TalneTix.GameFramework
             {
                 if (m_Held != null)
                 {
-                    m_Held.IsAffectedByGravity = m_HeldGravity;
+                    m_Held.IsAffectedByGravity = m_HeldWasAffectedByGravity;
                     m_Held = null;
                 }
                 return;
@@ -65,7 +65,7 @@ namespace TalneTix.GameFramework
             if (m_Held != null)
             {
                 m_Distance = Vector3.Distance(ray.Position, m_Held.Position);
-                m_HeldGravity = m_Held.IsAffectedByGravity;
+                m_HeldWasAffectedByGravity = m_Held.IsAffectedByGravity;
                 m_Held.IsAffectedByGravity = false;
             }
         }
@@ -73,7 +73,7 @@ namespace TalneTix.GameFramework
         private float m_Distance;
         private List<BroadPhaseEntry> m_Entries = new List<BroadPhaseEntry>();
         private Entity m_Held;
-        private bool m_HeldGravity;
+        private bool m_HeldWasAffectedByGravity;
 
         private const float REACH = 100f;
     }

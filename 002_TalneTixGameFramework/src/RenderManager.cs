@@ -153,7 +153,7 @@ namespace TalneTix.GameFramework
         private void SetLights()
         {
             Vector3 ambient = Vector3.Zero;
-            int directional = 0;
+            int directionalCount = 0;
             for (int i = 0; i < m_Objects.Count; i++)
             {
                 for (int j = 0; j < m_Objects[i].Components.Count; j++)
@@ -164,23 +164,23 @@ namespace TalneTix.GameFramework
                     {
                         ambient += new Vector3(ambientLight.Color.X, ambientLight.Color.Y, ambientLight.Color.Z);
                     }
-                    else if (light != null && directional < 3)
+                    else if (light != null && directionalCount < 3)
                     {
-                        DirectionalLight effectLight = directional == 0 ? m_Effect.DirectionalLight0 : directional == 1 ? m_Effect.DirectionalLight1 : m_Effect.DirectionalLight2;
+                        DirectionalLight effectLight = directionalCount == 0 ? m_Effect.DirectionalLight0 : directionalCount == 1 ? m_Effect.DirectionalLight1 : m_Effect.DirectionalLight2;
                         effectLight.Enabled = true;
                         // The component points toward the light; BasicEffect wants the way it shines.
                         effectLight.Direction = -Vector3.Normalize(light.Direction);
                         effectLight.DiffuseColor = new Vector3(light.Color.X, light.Color.Y, light.Color.Z);
-                        directional++;
+                        directionalCount++;
                     }
                 }
             }
             m_Effect.LightingEnabled = true;
             m_Effect.AmbientLightColor = ambient;
-            m_Effect.DirectionalLight0.Enabled = directional > 0;
-            m_Effect.DirectionalLight1.Enabled = directional > 1;
-            m_Effect.DirectionalLight2.Enabled = directional > 2;
-            if (directional == 0 && ambient == Vector3.Zero)
+            m_Effect.DirectionalLight0.Enabled = directionalCount > 0;
+            m_Effect.DirectionalLight1.Enabled = directionalCount > 1;
+            m_Effect.DirectionalLight2.Enabled = directionalCount > 2;
+            if (directionalCount == 0 && ambient == Vector3.Zero)
             {
                 m_Effect.EnableDefaultLighting();
             }

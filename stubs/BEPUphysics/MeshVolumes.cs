@@ -150,7 +150,7 @@ namespace BEPUphysics.UpdateableSystems
                     C = Vector3.Transform(data.Vertices[data.Indices[i + 2]], transform).ToJitter()
                 };
                 JTriangle jTriangle = new JTriangle(in triangle.A, in triangle.B, in triangle.C);
-                if (jTriangle.RayIntersect(in position, in rayDirection, JTriangle.CullMode.None, out JVector normal, out float lambda) && lambda > 0)
+                if (jTriangle.RayIntersect(in position, in rayDirection, JTriangle.CullMode.None, out JVector _, out float lambda) && lambda > 0)
                 {
                     crossings++;
                 }

@@ -51,10 +51,10 @@ namespace BEPUphysics.Constraints.TwoEntity.Motors
                 m_World.PreStep -= Apply;
                 return;
             }
-            float stiffness = Servo.SpringSettings.StiffnessConstant * Space.TIME_STEP;
+            float stepStiffness = Servo.SpringSettings.StiffnessConstant * Space.TIME_STEP;
             m_Servo.TargetRelativeOrientation = Quaternion.Normalize(Servo.Goal).ToJitter();
-            m_Servo.Softness = 1f / (Servo.SpringSettings.DampingConstant + stiffness);
-            m_Servo.Bias = stiffness * m_Servo.Softness;
+            m_Servo.Softness = 1f / (Servo.SpringSettings.DampingConstant + stepStiffness);
+            m_Servo.Bias = stepStiffness * m_Servo.Softness;
         }
 
         private World m_World;

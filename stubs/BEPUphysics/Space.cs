@@ -78,7 +78,7 @@ namespace BEPUphysics
         {
             m_RayFilter = filter;
             bool hit = World.DynamicTree.RayCast(ray.Position.ToJitter(), ray.Direction.ToJitter(), maximumLength,
-                filter == null ? null : m_RayPreFilter, null, out IDynamicTreeProxy proxy, out JVector normal, out float lambda);
+                filter == null ? null : m_RayPreFilter, null, out IDynamicTreeProxy _, out JVector normal, out float lambda);
             m_RayFilter = null;
             result = new RayCastResult { HitData = new RayHit(ray, lambda, normal) };
             return hit;
