@@ -74,7 +74,7 @@ namespace Demolition
                 // Create the lives icon
                 ComponentWrapper<SpriteComponent> sprite = new ComponentWrapper<SpriteComponent>("LivesIcon", m_IconsParent);
                 sprite.Component.Position = topRightCenter;
-                sprite.Component.Size = new Vector2(ICON_SIZE / aspectRatio, ICON_SIZE);
+                sprite.Component.Size = size;
                 sprite.Component.Texture = m_Textures[(int)EquipmentType.Normal];
                 sprite.Component.Visible = false;
 

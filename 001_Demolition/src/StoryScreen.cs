@@ -50,7 +50,7 @@ namespace Demolition
 			m_DialogBase = new GameObject( "DialogBase", this );
 
 			Viewport viewport = Game.GraphicsDevice.Viewport;
-			Vector2 backgroundSize = new Vector2( viewport.Width, Game.GraphicsDevice.Viewport.Height );
+			Vector2 backgroundSize = new Vector2( viewport.Width, viewport.Height );
 			// Box sizes and offsets are given in pixels and divided by the viewport size so they
 			// end up as 0..1 screen fractions. For example, 416 px on a 1280-wide viewport comes
 			// to 0.325.
